@@ -515,7 +515,7 @@ public class CameraControl : StateMachine<CameraControl.State>
 			float xx = 0, yy = 0;
 			// While a part is held, the whole frame is skipped, including the robot follow and the
 			// obstruction raycast.
-			if(Global.builders[index].GetCurrentPartName() != PartName.None) {
+			if(Global.builders[index].GetCurrentPartName() != Part.Name.None) {
 				return;
 			}
 			

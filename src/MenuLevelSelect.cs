@@ -50,7 +50,7 @@ public class MenuLevelSelect : MonoBehaviour {
 		// The page is stored per menu type, so each type reopens on its last page.
 		currentPage = PlayerPrefs.GetInt(""+type+":pageNumber");
 		
-		if(Global.GameVersion == GameVersion.Demo){
+		if(Global.GameVersion == GameVersion.Free){
 			// In the demo, buttons with index 1 to 7 are disabled; this relies on such indices
 			// existing.
 			for(int i=1; i<8; i++){

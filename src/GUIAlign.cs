@@ -1,0 +1,9 @@
+/// <summary>
+/// Screen edge a GUIAligner keeps its object against.
+/// </summary>
+public enum GUIAlign
+{
+	None,
+	Left,
+	Right
+}

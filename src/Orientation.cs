@@ -1,0 +1,9 @@
+/// <summary>
+/// Which local axis of a part points along the connector it is placed on.
+/// </summary>
+public enum Orientation
+{
+	Up,
+	Right,
+	Down
+}
