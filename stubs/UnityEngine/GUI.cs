@@ -16,8 +16,6 @@ namespace UnityEngine
 		{
 			public string kind, text;
 			public Rect rect;
-
-			public override string ToString() { return kind + " \"" + text + "\" " + rect; }
 		}
 
 		public static List<Record> lastFrameControls = new List<Record>();

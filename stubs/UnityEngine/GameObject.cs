@@ -127,20 +127,20 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>()
 		{
 			var list = new List<T>();
-			Collect(list, false, true);
+			Collect(list, true);
 			return list.Count > 0 ? list[0] : default(T);
 		}
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		public T[] GetComponentsInChildren<T>()
 		{
 			var list = new List<T>();
-			Collect(list, includeInactive, false);
+			Collect(list, false);
 			return list.ToArray();
 		}
 
-		void Collect<T>(List<T> list, bool includeInactive, bool first)
+		void Collect<T>(List<T> list, bool first)
 		{
-			if (activeSelf || includeInactive)
+			if (activeSelf)
 			{
 				foreach (Component c in components)
 				{
@@ -156,7 +156,7 @@ namespace UnityEngine
 			}
 			foreach (Transform child in transform.children)
 			{
-				child.gameObject.Collect(list, includeInactive, first);
+				child.gameObject.Collect(list, first);
 				if (first && list.Count > 0)
 				{
 					return;

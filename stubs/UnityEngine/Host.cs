@@ -122,7 +122,7 @@ namespace UnityEngine
 			RunCoroutines();
 			Pass(i => i.lateUpdate);
 			GUI.BeginFrame();
-			Pass(i => i.onGUI);
+			Pass(i => i.onGUI, () => GUI.matrix = Matrix4x4.identity);
 			GUI.EndFrame();
 			RunEndOfFrame();
 			RunDestroys();
@@ -137,13 +137,14 @@ namespace UnityEngine
 			behaviours.RemoveAll(b => b.destroyed);
 		}
 
-		static void Pass(Func<ScriptInfo, Method[]> pick)
+		static void Pass(Func<ScriptInfo, Method[]> pick, Action before = null)
 		{
 			foreach (MonoBehaviour b in behaviours.ToArray())
 			{
 				Method[] ms = pick(b.info);
 				if (ms != null && b.started && !b.destroyed && b.enabled && b.gameObject.activeSelf)
 				{
+					before?.Invoke();
 					Call(b, ms, null);
 				}
 			}

@@ -42,7 +42,6 @@ namespace UnityEngine
 	public struct ContactPoint
 	{
 		public Vector3 point, normal;
-		public Collider thisCollider, otherCollider;
 	}
 
 	public class Collision
@@ -71,22 +70,23 @@ namespace UnityEngine
 		{
 			Matrix4x4 m = t.localToWorldMatrix;
 			Shape s = new Shape { c = m.MultiplyPoint3x4(center) };
-			Vector3 half = new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)) * 0.5f, ext = Vector3.zero;
-			for (int i = 0; i < 3; i++)
-			{
-				Vector3 unit = i == 0 ? Vector3.right : i == 1 ? Vector3.up : Vector3.forward;
-				Vector3 col = m.MultiplyVector(unit);
-				float len = col.magnitude;
-				Vector3 axis = len > 1e-9f ? col / len : unit;
-				float e = len * (i == 0 ? half.x : i == 1 ? half.y : half.z);
-				if (i == 0) { s.a0 = axis; s.e.x = e; }
-				else if (i == 1) { s.a1 = axis; s.e.y = e; }
-				else { s.a2 = axis; s.e.z = e; }
-				ext += new Vector3(Mathf.Abs(axis.x), Mathf.Abs(axis.y), Mathf.Abs(axis.z)) * e;
-			}
+			Side(m, Vector3.right, Mathf.Abs(size.x) * 0.5f, out s.a0, out s.e.x);
+			Side(m, Vector3.up, Mathf.Abs(size.y) * 0.5f, out s.a1, out s.e.y);
+			Side(m, Vector3.forward, Mathf.Abs(size.z) * 0.5f, out s.a2, out s.e.z);
+			Vector3 ext = Abs(s.a0) * s.e.x + Abs(s.a1) * s.e.y + Abs(s.a2) * s.e.z;
 			s.lo = s.c - ext;
 			s.hi = s.c + ext;
 			return s;
+		}
+
+		static Vector3 Abs(Vector3 v) { return new Vector3(Mathf.Abs(v.x), Mathf.Abs(v.y), Mathf.Abs(v.z)); }
+
+		static void Side(Matrix4x4 m, Vector3 unit, float half, out Vector3 axis, out float ext)
+		{
+			Vector3 col = m.MultiplyVector(unit);
+			float len = col.magnitude;
+			axis = len > 1e-9f ? col / len : unit;
+			ext = len * half;
 		}
 
 		public static Shape Sphere(Transform t, Vector3 center, float radius)
@@ -524,8 +524,8 @@ namespace UnityEngine
 					Vector3 normal, point;
 					Touch(in a.shape, in b.shape, out normal, out point);
 					Vector3 va = a.body != null ? a.body.velocity : Vector3.zero, vb = b.body != null ? b.body.velocity : Vector3.zero;
-					c.forA = new Collision { collider = b.col, rigidbody = b.body, relativeVelocity = va - vb, contacts = new[] { new ContactPoint { point = point, normal = normal, thisCollider = a.col, otherCollider = b.col } } };
-					c.forB = new Collision { collider = a.col, rigidbody = a.body, relativeVelocity = vb - va, contacts = new[] { new ContactPoint { point = point, normal = -normal, thisCollider = b.col, otherCollider = a.col } } };
+					c.forA = new Collision { collider = b.col, rigidbody = b.body, relativeVelocity = va - vb, contacts = new[] { new ContactPoint { point = point, normal = normal } } };
+					c.forB = new Collision { collider = a.col, rigidbody = a.body, relativeVelocity = vb - va, contacts = new[] { new ContactPoint { point = point, normal = -normal } } };
 				}
 				Contact old;
 				if (contacts.TryGetValue((a.col, b.col), out old) && old.trigger != c.trigger)

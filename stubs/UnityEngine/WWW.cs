@@ -28,14 +28,12 @@ namespace UnityEngine
 
 		volatile bool done;
 
-		public string url { get; private set; }
 		public bool isDone { get { return done; } }
 		public string error { get; private set; }
 		public string text { get; private set; }
 
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			var content = new MultipartFormDataContent();
 			foreach (var p in form.parts)
 			{
@@ -45,12 +43,12 @@ namespace UnityEngine
 				part.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data") { Name = Quote(p.name), FileName = p.data == null ? null : Quote(p.fileName) };
 				content.Add(part);
 			}
-			Task.Run(() => Send(content));
+			Task.Run(() => Send(url, content));
 		}
 
 		static string Quote(string s) { return "\"" + s + "\""; }
 
-		async Task Send(MultipartFormDataContent content)
+		async Task Send(string url, MultipartFormDataContent content)
 		{
 			try
 			{
