@@ -93,7 +93,8 @@ public class RobotController : MonoBehaviour
 		Vector2 move = touch.move;
 		if(index == 0) move += InputManager.GetP1Move();
 		else if(index == 1) move += InputManager.GetP2Move();
-		if(pad != null) move += pad.leftStick;
+		// A pad's stick reads -1 on its y axis when pushed up, so up is taken as forward.
+		if(pad != null) move += new Vector2(pad.leftStick.x, -pad.leftStick.y);
 		move.x = Mathf.Clamp(move.x, -1f, 1f);
 		move.y = Mathf.Clamp(move.y, -1f, 1f);
 
@@ -129,7 +130,7 @@ public class RobotController : MonoBehaviour
 			data.boosts[1] |= pad.triggerLeft > triggerPressed;
 			data.boosts[2] |= pad.GetButton(XInput.Button.X);
 			data.boosts[3] |= pad.GetButton(XInput.Button.Y);
-			data.motors[0] += pad.rightStick.y;
+			data.motors[0] -= pad.rightStick.y;
 			data.motors[1] += pad.rightStick.x;
 			data.motors[2] += pad.dPad.y;
 			data.motors[3] += pad.dPad.x;

@@ -37,10 +37,10 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (own == null && shared != null)
+				if (own == null)
 				{
-					own = new Material(shared);
-					own.name = shared.name + " (Instance)";
+					own = shared == null ? new Material() : new Material(shared);
+					own.name = shared?.name + " (Instance)";
 				}
 				return own;
 			}
@@ -54,7 +54,7 @@ namespace UnityEngine
 	{
 		Vector3[] verts = new Vector3[0];
 		public int[] triangles = new int[0];
-		public Bounds bounds;
+		public Bounds bounds { get; private set; }
 
 		public Vector3[] vertices
 		{
@@ -66,11 +66,12 @@ namespace UnityEngine
 			}
 		}
 
-		public void RecalculateBounds()
+		void RecalculateBounds()
 		{
-			bounds = new Bounds(verts.Length > 0 ? verts[0] : Vector3.zero, Vector3.zero);
+			Bounds b = new Bounds(verts.Length > 0 ? verts[0] : Vector3.zero, Vector3.zero);
 			foreach (Vector3 v in verts)
-				bounds.Encapsulate(v);
+				b.Encapsulate(v);
+			bounds = b;
 		}
 
 		public void CombineMeshes(CombineInstance[] combine)
@@ -130,15 +131,13 @@ namespace UnityEngine
 
 	public enum TextureFormat
 	{
-		Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5
+		RGB24 = 3, RGBA32 = 4
 	}
 
 	public class Texture2D : Texture
 	{
 		Color[] pixels;
 		TextureFormat format;
-
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
@@ -154,7 +153,7 @@ namespace UnityEngine
 				pixels[y * width + x] = c;
 		}
 
-		public Color GetPixel(int x, int y)
+		Color GetPixel(int x, int y)
 		{
 			x = ((x % width) + width) % width;
 			y = ((y % height) + height) % height;
@@ -242,11 +241,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Font : Object
-	{
-		public Font() { }
-		public Font(string name) { this.name = name; }
-	}
+	public class Font : Object { }
 
 	public enum TextAnchor
 	{
@@ -291,15 +286,14 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1;
 		public float pitch = 1;
-		public bool loop;
 		bool playing;
-		float start, stoppedTime;
+		float start;
 
 		public bool isPlaying
 		{
 			get
 			{
-				if (playing && !loop && (clip == null || Time.time - start >= clip.length))
+				if (playing && (clip == null || Time.time - start >= clip.length))
 					playing = false;
 				return playing;
 			}
@@ -307,12 +301,8 @@ namespace UnityEngine
 
 		public float time
 		{
-			get { return !isPlaying ? stoppedTime : loop && clip.length > 0 ? (Time.time - start) % clip.length : Time.time - start; }
-			set
-			{
-				start = Time.time - value;
-				stoppedTime = value;
-			}
+			get { return isPlaying ? Time.time - start : 0; }
+			set { start = Time.time - value; }
 		}
 
 		public void Play()
@@ -326,7 +316,6 @@ namespace UnityEngine
 		public void Stop()
 		{
 			playing = false;
-			stoppedTime = 0;
 		}
 	}
 
