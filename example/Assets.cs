@@ -95,7 +95,7 @@ public static partial class ExampleHost
 	static Part MakePart(Part.Name name, Part.Type type, ConnectionType join, Vector3 size, params Vector3[] more)
 	{
 		GameObject go = Obj(name.ToString(), null, Vector3.zero, "Part");
-		go.AddComponent<BoxCollider>().size = size;
+		go.AddComponent<BoxCollider>().size = size - Vector3.one * 0.05f;
 		go.AddComponent<Rigidbody>();
 		Part p = go.AddComponent<Part>();
 		p.name = name;
@@ -224,12 +224,12 @@ public static partial class ExampleHost
 		CameraControl c = go.AddComponent<CameraControl>();
 		c.yaw = Obj("Yaw", go.transform, Vector3.zero).transform;
 		c.pitch = Obj("Pitch", c.yaw, Vector3.zero).transform;
-		c.pitch.localEulerAngles = new Vector3(30f, 0, 0);
 		c.roll = Obj("Roll", c.pitch, Vector3.zero).transform;
 		c.slide = Obj("Slide", c.roll, Vector3.zero).transform;
 		GameObject cam = Obj("Camera", c.slide, new Vector3(0, 0, -6f));
 		cam.tag = "MainCamera";
 		c.camera = cam.AddComponent<Camera>();
+		c.pitch.localEulerAngles = new Vector3(30f, 0, 0);
 		cam.AddComponent<AudioListener>();
 		c.builderVisuals = Obj("BuilderVisuals", go.transform, Vector3.zero);
 		Rend("Grid", c.builderVisuals.transform, Vector3.zero);
@@ -260,6 +260,8 @@ public static partial class ExampleHost
 
 		GameObject g = Obj("Global", null, Vector3.zero);
 		Global global = g.AddComponent<Global>();
+		// The free version: levels 1-7 of each list stay locked.
+		global.gameVersion = GameVersion.Free;
 		global.partPrefabs = parts.Select(p => new PartPrefab { name = p.name, prefab = p }).ToArray();
 
 		Prefabs pf = Obj("Prefabs", g.transform, Vector3.zero).AddComponent<Prefabs>();
@@ -507,7 +509,7 @@ public static partial class ExampleHost
 				cameraView = CameraView.High, cameraFacingType = CameraFacingType.Robot, timeLimit = 180f, goldTime = 30f, silverTime = 60f,
 				partQuantities = Limits(Part.Name.Wheel1, 2, Part.Name.Girder2x1, 2, Part.Name.Hover, 2, Part.Name.Thruster, 1, Part.Name.Gun1, 1) },
 		};
-		db.sandboxDatas = new[] { new SandboxData { sceneName = "Sandbox", name = "Sandbox", description = "Build anything and try the level objects." } };
+		db.sandboxDatas = new[] { new SandboxData { sceneName = "Sandbox", name = "Sandbox", description = "Build anything and try the level objects.", partQuantities = new PartQuantity[0] } };
 		db.battleDatas = new[]
 		{
 			new BattleData { sceneName = "BattleDeathmatch", name = "Deathmatch", type = BattleData.Type.Deathmatch,

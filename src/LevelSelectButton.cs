@@ -65,7 +65,9 @@ public class LevelSelectButton : MonoBehaviour
 			case MenuLevelSelect.Type.Challenge:
 				// The global index is the slot plus the page offset. For example, slot 2 on page 1
 				// with 6 per page reads entry 8.
-				RefreshFromLevelData( Global.database.GetChallengeDataByIndex( index + menuLevelSelect.currentPage*menuLevelSelect.levelsPerPage ) );
+				ChallengeData challengeData = Global.database.GetChallengeDataByIndex( index + menuLevelSelect.currentPage*menuLevelSelect.levelsPerPage );
+				RefreshFromChallengeData( challengeData );
+				RefreshFromLevelData( challengeData );
 				break;
 			case MenuLevelSelect.Type.Battle:
 				RefreshFromLevelData( Global.database.GetBattleDataByIndex( index + menuLevelSelect.currentPage*menuLevelSelect.levelsPerPage ) );

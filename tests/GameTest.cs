@@ -9,6 +9,7 @@ public abstract class GameTest
 {
 	protected GameTest()
 	{
+		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 		ExampleHost.Boot(null, "http://127.0.0.1:9");
 	}
 
