@@ -71,11 +71,11 @@ namespace UnityEngine
 
 		public void SetActiveRecursively(bool state)
 		{
-			active = state;
 			foreach (Transform child in transform.children.ToArray())
 			{
 				child.gameObject.SetActiveRecursively(state);
 			}
+			active = state;
 		}
 
 		public T AddComponent<T>() where T : Component

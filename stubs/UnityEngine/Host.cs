@@ -97,6 +97,14 @@ namespace UnityEngine
 			LoadLevelNow(firstLevel, false);
 		}
 
+		/// <summary>
+		/// Waits (up to 5 s) for the web requests still being sent, as a player's quit would.
+		/// </summary>
+		public static void FinishRequests()
+		{
+			WWW.Finish(5000);
+		}
+
 		public static void Frames(int n)
 		{
 			for (int i = 0; i < n; i++)

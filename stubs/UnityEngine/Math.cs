@@ -359,6 +359,7 @@ namespace UnityEngine
 		public const float Rad2Deg = 180f / MathF.PI;
 
 		public static float Abs(float f) { return MathF.Abs(f); }
+		public static int Abs(int value) { return Math.Abs(value); }
 		public static float Sign(float f) { return f >= 0 ? 1 : -1; }
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }

@@ -534,7 +534,10 @@ namespace UnityEngine
 					old = null;
 				}
 				now[(a.col, b.col)] = c;
-				events.Add((old == null ? "Enter" : "Stay", c));
+				if (old == null)
+					events.Add(("Enter", c));
+				if (old != null || c.trigger)
+					events.Add(("Stay", c));
 			}
 			var exits = new List<(string, Contact)>();
 			foreach (var kv in contacts)

@@ -25,6 +25,7 @@ namespace UnityEngine
 	public class WWW
 	{
 		static readonly HttpClient client = new HttpClient();
+		static readonly List<Task> sending = new List<Task>();
 
 		volatile bool done;
 
@@ -43,7 +44,21 @@ namespace UnityEngine
 				part.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data") { Name = Quote(p.name), FileName = p.data == null ? null : Quote(p.fileName) };
 				content.Add(part);
 			}
-			Task.Run(() => Send(url, content));
+			lock (sending)
+			{
+				sending.RemoveAll(t => t.IsCompleted);
+				sending.Add(Task.Run(() => Send(url, content)));
+			}
+		}
+
+		internal static void Finish(int milliseconds)
+		{
+			Task[] tasks;
+			lock (sending)
+			{
+				tasks = sending.ToArray();
+			}
+			Task.WaitAll(tasks, milliseconds);
 		}
 
 		static string Quote(string s) { return "\"" + s + "\""; }
