@@ -7,10 +7,10 @@ public class MenuCountdown : MonoBehaviour
 	
 	private void Init()
 	{
-		StartCoroutine( DoCountdown() );
-		// Cleared right after starting, before the coroutine's first yield, which overwrites the
-		// text in the same frame.
+		// Cleared before starting; the coroutine's first step, up to its first yield, writes the
+		// first digit in the same frame.
 		textMesh.text = string.Empty;
+		StartCoroutine( DoCountdown() );
 	}
 	
 	private IEnumerator DoCountdown()
