@@ -121,6 +121,12 @@ public static partial class ExampleHost
 		return p.gameObject.AddComponent<T>();
 	}
 
+	static Part With<T>(Part p) where T : Component
+	{
+		AddTo<T>(p);
+		return p;
+	}
+
 	static Part[] MakeParts()
 	{
 		Transform trail = Obj("BoosterTrail", null, Vector3.zero).AddComponent<ParticleSystem>().transform;
@@ -165,30 +171,24 @@ public static partial class ExampleHost
 		Audio(motor, "motor");
 
 		Part piston = MakePart(Part.Name.Piston1, Part.Type.Piston, ConnectionType.FixedJoint, new Vector3(0.25f, 0.5f, 0.25f), Vector3.up);
-		piston.isBase = true;
-		AddTo<PartPiston>(piston);
+		With<PartPiston>(piston).isBase = true;
 
 		Part trolly = MakePart(Part.Name.TrollyWheel, Part.Type.Wheel, ConnectionType.ParentToNextBase, new Vector3(0.5f, 0.25f, 0.5f));
 		GameObject trollyWheel = Obj("Wheel", trolly.transform, Vector3.zero);
 		trollyWheel.AddComponent<Rigidbody>();
 		AddTo<PartTrollyWheel>(trolly).wheelHingeJoint = trollyWheel.AddComponent<HingeJoint>();
 
-		Part[] parts =
+		return new[]
 		{
 			core,
 			MakePart(Part.Name.Girder4x1, Part.Type.Girder, ConnectionType.ParentBody, new Vector3(0.25f, 1f, 0.25f), sides),
 			MakePart(Part.Name.Girder2x1, Part.Type.Girder, ConnectionType.ParentBody, new Vector3(0.25f, 0.5f, 0.25f), sides),
 			wheel, booster, gun, lamp, motor, piston, trolly,
-			MakePart(Part.Name.Hover, Part.Type.Hover, ConnectionType.Parent, new Vector3(0.5f, 0.125f, 0.5f)),
-			MakePart(Part.Name.Thruster, Part.Type.Thruster, ConnectionType.Parent, new Vector3(0.25f, 0.5f, 0.25f)),
-			MakePart(Part.Name.Beam4, Part.Type.Beam, ConnectionType.HingeJointX, new Vector3(0.25f, 1f, 0.25f), Vector3.up),
-			MakePart(Part.Name.Panel1, Part.Type.Panel, ConnectionType.Parent, new Vector3(0.5f, 0.125f, 0.5f), Vector3.up),
+			With<PartHover>(MakePart(Part.Name.Hover, Part.Type.Hover, ConnectionType.Parent, new Vector3(0.5f, 0.125f, 0.5f))),
+			With<PartThruster>(MakePart(Part.Name.Thruster, Part.Type.Thruster, ConnectionType.Parent, new Vector3(0.25f, 0.5f, 0.25f))),
+			With<PartBeam>(MakePart(Part.Name.Beam4, Part.Type.Beam, ConnectionType.HingeJointX, new Vector3(0.25f, 1f, 0.25f), Vector3.up)),
+			With<PartCamera>(MakePart(Part.Name.Panel1, Part.Type.Panel, ConnectionType.Parent, new Vector3(0.5f, 0.125f, 0.5f), Vector3.up)),
 		};
-		parts[10].gameObject.AddComponent<PartHover>();
-		parts[11].gameObject.AddComponent<PartThruster>();
-		parts[12].gameObject.AddComponent<PartBeam>();
-		parts[13].gameObject.AddComponent<PartCamera>();
-		return parts;
 	}
 
 	static PartPlacementTester Tester(string name, Transform parent, bool autoRotate)

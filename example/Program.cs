@@ -39,7 +39,7 @@ public static partial class ExampleHost
 			{
 				Run(line);
 			}
-			catch (System.ArgumentException e)
+			catch (System.Exception e) when (e is System.ArgumentException || e is System.FormatException)
 			{
 				System.Console.WriteLine(e.Message);
 			}
@@ -84,6 +84,7 @@ public static partial class ExampleHost
 
 	public static void Quit()
 	{
+		Host.FinishRequests();
 		if (prefsFile != null)
 		{
 			Host.SavePrefs(prefsFile);
@@ -128,13 +129,13 @@ public static partial class ExampleHost
 				Click(new Vector3(F(a[1]), F(a[2]), 0));
 				break;
 			case "tap":
-				Click(ScreenPoint(a[1], a.Length > 2 ? int.Parse(a[2]) : 0));
+				Click(ScreenPoint(a[1]));
 				break;
 			case "drag":
-				Drag(ScreenPoint(a[1], 0), ScreenPoint(a[2], a.Length > 3 ? int.Parse(a[3]) : 0));
+				Drag(ScreenPoint(a[1]), ScreenPoint(a[2]));
 				break;
 			case "place":
-				Find(a[1], 0).transform.position = new Vector3(F(a[2]), F(a[3]), F(a[4]));
+				Find(a[1]).transform.position = new Vector3(F(a[2]), F(a[3]), F(a[4]));
 				break;
 			case "screen":
 				System.Console.Write(Screen());
@@ -190,14 +191,18 @@ public static partial class ExampleHost
 	}
 
 	/// <summary>
-	/// The index-th active object of that name, in the order the objects were made.
+	/// The active object of that name, or with "NAME#N" the N-th (from 0), in the order the
+	/// objects were made.
 	/// </summary>
-	static GameObject Find(string name, int index)
+	static GameObject Find(string spec)
 	{
+		string[] p = spec.Split('#');
+		string name = p[0];
+		int index = p.Length > 1 ? int.Parse(p[1]) : 0;
 		GameObject found = Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().Where(go => go.name == name).ElementAtOrDefault(index);
 		if (found == null)
 		{
-			throw new System.ArgumentException("no active object named " + name + " (" + index + ")");
+			throw new System.ArgumentException("no active object " + spec);
 		}
 		return found;
 	}
@@ -206,9 +211,9 @@ public static partial class ExampleHost
 	/// Where an object shows on screen: the middle of its colliders (else its position) through the
 	/// GUI camera of its GUIManager, else through player 1's game camera.
 	/// </summary>
-	static Vector3 ScreenPoint(string name, int index)
+	static Vector3 ScreenPoint(string spec)
 	{
-		GameObject go = Find(name, index);
+		GameObject go = Find(spec);
 		Collider[] colliders = go.GetComponentsInChildren<Collider>().Where(c => c.enabled).ToArray();
 		Vector3 point = go.transform.position;
 		if (colliders.Length > 0)
@@ -216,28 +221,36 @@ public static partial class ExampleHost
 			point = colliders.Aggregate(Vector3.zero, (sum, c) => sum + c.bounds.center) / colliders.Length;
 		}
 		GUIManager gui = go.transform.root.GetComponent<GUIManager>();
+		if (gui == null && Global.cameraControls == null)
+		{
+			throw new System.ArgumentException(spec + " is on no camera");
+		}
 		return (gui != null ? gui.camera : Global.cameraControls[0].camera).WorldToScreenPoint(point);
 	}
 
 	/// <summary>
-	/// What a player sees: the level, each GUI's menu group, the visible texts (and the icons and
-	/// highlights of buttons), the immediate-mode controls of the last frame and the robots.
+	/// What a player sees: the level, each GUI's menu group and viewport, the visible texts (with the icons,
+	/// medals and highlights of buttons), the immediate-mode controls of the last frame (centres in
+	/// screen pixels, y up, as click takes them) and the robots.
 	/// </summary>
 	public static string Screen()
 	{
 		var s = new StringBuilder("level: " + Application.loadedLevelName + "\n");
 		foreach (GUIManager gui in Object.FindObjectsOfType(typeof(GUIManager)))
 		{
-			s.Append("gui " + gui.index + ": " + gui.GetCurrentMenuGroupName() + "\n");
+			Rect view = gui.camera.rect;
+			s.Append("gui " + gui.index + ": " + gui.GetCurrentMenuGroupName() + ", view (" + view.x + ", " + view.y + ", " + view.width + ", " + view.height + ")\n");
 		}
 		foreach (GameObject go in Object.FindObjectsOfType(typeof(GameObject)))
 		{
 			TextMesh text = go.GetComponent<TextMesh>();
 			Button button = go.GetComponent<Button>();
 			string shown = text != null && (text.renderer == null || text.renderer.enabled) ? text.text.Replace('\n', ' ') : "";
-			if (button != null && button.iconRenderer != null && button.iconRenderer.enabled)
+			Medal medal = go.GetComponent<Medal>();
+			Renderer icon = medal != null ? medal.cube.renderer : button != null ? button.iconRenderer : null;
+			if (icon != null && icon.enabled && icon.sharedMaterial != null)
 			{
-				shown = "[" + button.iconRenderer.sharedMaterial.name + "] " + shown;
+				shown = "[" + icon.sharedMaterial.name + "] " + shown;
 			}
 			if (button != null && (button.disabled || button.highlight != null && button.highlight.enabled))
 			{
@@ -248,9 +261,9 @@ public static partial class ExampleHost
 				s.Append(go.name + ": " + shown.Trim() + "\n");
 			}
 		}
-		foreach (GUI.Record control in GUI.lastFrameControls)
+		foreach (GUI.Record c in GUI.lastFrameControls)
 		{
-			s.Append(control + "\n");
+			s.Append(c.kind + " \"" + c.text + "\" at (" + (c.rect.x + c.rect.width / 2) + ", " + (UnityEngine.Screen.height - c.rect.y - c.rect.height / 2) + ")\n");
 		}
 		foreach (Robot robot in Object.FindObjectsOfType(typeof(Robot)))
 		{
