@@ -30,6 +30,7 @@ public class PartBooster : MonoBehaviour {
 		// IF not holding, check if we can begin holding.
 		bool force = part.robot.controller.data.boosts[(int)part.inputGroup-1];
 		if(!isHolding) {
+			bool full = part.robot.boostEnergy.energy >= 100;
 			// Boosting starts only when this frame's energy cost can be paid.
 			if(force && part.robot.boostEnergy.Use(energyCost * Time.deltaTime)) {
 				// Start holding, show trail.
@@ -56,9 +57,9 @@ public class PartBooster : MonoBehaviour {
 						targetRigidbody = transform.parent.rigidbody;
 					}
 				}
-				// The launch impulse fires only when energy is at 100 or more; otherwise holding
+				// The launch impulse fires only when energy was at 100 or more; otherwise holding
 				// applies only the weaker continuous force.
-				if(part.robot.boostEnergy.energy >= 100 && targetRigidbody != null) {
+				if(full && targetRigidbody != null) {
 					targetRigidbody.AddForceAtPosition(-transform.up * this.force, this.transform.position, ForceMode.Impulse);
 				}
 			}

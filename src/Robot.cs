@@ -143,6 +143,8 @@ public class Robot : StateMachine<Robot.State>
 		{
 			PrepareForPlay();
 			Play();
+			// Shown only now, so the in-game menu finds this robot with its parts, not the dead one.
+			Global.guiManagers[this.index].SetMenuGroup(MenuGroupName.InGame);
 		}
 	}
 	
@@ -185,8 +187,6 @@ public class Robot : StateMachine<Robot.State>
 		
 		Destroy (this.controller.gameObject);
 		Destroy (gameObject);
-		
-		Global.guiManagers[this.index].SetMenuGroup(MenuGroupName.InGame);
 	}
 
     public void InitDefaultRobotParts()

@@ -78,7 +78,7 @@ namespace UnityEngine
 		{
 			foreach (FieldInfo f in Fields(from.GetType()))
 			{
-				f.SetValue(to, Copy(f.GetValue(from), map, 0));
+				f.SetValue(to, Copy(f.GetValue(from), map, 0, f.GetValue(to)));
 			}
 			if (from is Behaviour b)
 			{
@@ -95,7 +95,7 @@ namespace UnityEngine
 			FillNulls(to);
 		}
 
-		static object Copy(object v, Dictionary<Object, Object> map, int depth)
+		static object Copy(object v, Dictionary<Object, Object> map, int depth, object into = null)
 		{
 			if (v == null)
 			{
@@ -143,10 +143,12 @@ namespace UnityEngine
 			{
 				return user ? null : v;
 			}
-			object copy = user ? Create(t) : v;
+			// A class instance the copy's own constructor made is kept and filled, so what the
+			// serializer leaves out (an auto-property's value) stays as that constructor set it.
+			object copy = !user ? v : into != null && into.GetType() == t ? into : Create(t);
 			foreach (FieldInfo f in Fields(t))
 			{
-				f.SetValue(copy, Copy(f.GetValue(v), map, depth + 1));
+				f.SetValue(copy, Copy(f.GetValue(v), map, depth + 1, user ? f.GetValue(copy) : null));
 			}
 			return copy;
 		}
