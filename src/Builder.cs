@@ -1214,8 +1214,9 @@ public class Builder : MonoBehaviour
 
             rotationPartPlacementTester.IgnoreCollisions(selectedPart.gameObject, true);
 
-            // only have to do this once		
-            rotationPartPlacementTester.Set(selectedPart.name, selectedPart.connectTo);
+            // only have to do this once; the core hangs from no connector, so it is tested where it stands
+            rotationPartPlacementTester.Set(selectedPart.name, selectedPart.connectTo != null ? selectedPart.connectTo : selectedPart.GetConnectorByID(0));
+            if (selectedPart.connectTo == null) rotationPartPlacementTester.transform.position = selectedPart.transform.position;
 
             int i=0;
 

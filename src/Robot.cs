@@ -387,8 +387,6 @@ public class Robot : StateMachine<Robot.State>
             return 0;
         }
 		
-        DestroyChildren(); //get rid of existing parts
-
         // Layout written by SaveToString: "version;" then one record per part, each ending in ";".
         // The trailing ";" leaves an empty last element, which the empty-piece check below treats
         // as the end.
@@ -419,6 +417,9 @@ public class Robot : StateMachine<Robot.State>
                 }
 
             }
+
+            // The existing parts go only once the version is accepted, so a refused string keeps them.
+            if (index == 1) DestroyChildren(); //get rid of existing parts
 
             // Fields: 0 name, 1-3 local position, 4-6 local euler angles, 7 colour index, 8 id, 9
             // connect-to part id, 10 connector id, 11 canEdit (absent in version 4). Each field
