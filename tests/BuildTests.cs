@@ -10,12 +10,6 @@ public abstract class BuildKit : GameTest
 {
 	protected const string Key1 = "ROBOT:challenge:0:CHALLENGE1";
 
-	protected BuildKit()
-	{
-		// A static the game never clears; a fresh start has it false.
-		Global.isUsingJoystick = false;
-	}
-
 	protected static Robot Bot { get { return Global.GetRobotByIndex(0); } }
 	protected static Builder Bld { get { return Global.builders[0]; } }
 	protected static Part[] Parts { get { return Bot.GetComponentsInChildren<Part>(); } }

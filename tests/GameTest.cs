@@ -10,6 +10,8 @@ public abstract class GameTest
 	protected GameTest()
 	{
 		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+		// A static the game never clears; a fresh start has it false.
+		Global.isUsingJoystick = false;
 		ExampleHost.Boot(null, "http://127.0.0.1:9");
 	}
 
