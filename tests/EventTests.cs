@@ -36,12 +36,13 @@ public class EventTests : GameTest
 				"place Robot1 -4 0.75 6", "frames 2", "place Robot1 0 1 14", "frames 2");
 			Find<GameEventTracker>().StartCoroutine(GameEventTracker.UploadScreen(60));
 			string log = Path.Combine(dir, Path.GetFileName(GameEventTracker.GetFilename()));
-			RunUntil(() => File.Exists(log) && File.ReadAllText(log).Contains("NewBestTime") && Directory.GetFiles(dir, "*.png").Length > 0);
+			RunUntil(() => File.Exists(log) && File.ReadAllText(log).Contains("|GameStart|") && File.ReadAllText(log).Contains("NewBestTime") && Directory.GetFiles(dir, "*.png").Length > 0);
 
 			string text = File.ReadAllText(log);
 			string line = @"^\d\d:\d\d:\d\d\|{0}\|{1}\|{2}\|50\|$";
 			string origin = @"\(0\.0, 0\.0, 0\.0\)";
-			Assert.StartsWith("00:00:00|GameStart|", text);
+			// Frames run faster than real time, so two batches may be in flight at once and land in either order.
+			Assert.Contains("00:00:00|GameStart|", text);
 			foreach (string level in new[] { "Logo", "Title", "Challenge1" })
 			{
 				Assert.Matches(new System.Text.RegularExpressions.Regex(string.Format(line, "Level", level, origin), System.Text.RegularExpressions.RegexOptions.Multiline), text);
