@@ -37,7 +37,7 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static string unityVersion { get { return "3.5.7f6"; } }
+		public static string unityVersion { get { return "3.5.0"; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Data").Replace('\\', '/'); } }
 
