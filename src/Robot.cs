@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
+using System.IO;
 
 public class Robot : StateMachine<Robot.State>
 {
@@ -621,7 +622,7 @@ public class Robot : StateMachine<Robot.State>
 	public void Export()
 	{
         string s = this.SaveToString();
-		StartCoroutine (CoExport ());
+		StartCoroutine (CoExport (s));
 	}
 	
 	public void Import (string filename)
@@ -630,7 +631,7 @@ public class Robot : StateMachine<Robot.State>
 		StartCoroutine (CoImport (filename));
 	}
 
-    IEnumerator CoExport()
+    IEnumerator CoExport(string s)
     {
         yield return 0;
 
@@ -642,12 +643,14 @@ public class Robot : StateMachine<Robot.State>
 
         string robotName = "robot_export_" + username + "_" + Application.loadedLevelName + "_" + this.index + ".txt";
         Debug.LogWarning("robotName: " + robotName);
-        
+        File.WriteAllText(robotName, s);
     }
 
     IEnumerator CoImport(string filename)
     {
         yield return 0;
+        LoadFromString(File.ReadAllText(filename));
+        Freeze();
     }
 	
 	/// <summary>

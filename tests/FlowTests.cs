@@ -76,7 +76,11 @@ public class FlowTests : GameTest
 		Assert.Equal(MenuGroupName.Title, MenuSteps.Group());
 		Assert.False(PlayerPrefs.HasKey(DesignKey));
 
-		Run("tap Challenges", "tap Level0", "seconds 1");
+		const string design = "5;7|0|0|0|0|0|0|0|0|-1|-1|1|;2|0.375|0|0|0|0|270|0|1|0|2|1|;";
+		PlayerPrefs.SetString(DesignKey, design);
+		string log = Printed(() => Run("tap Challenges", "tap Level0", "seconds 1"));
+		string export = log.Substring(log.IndexOf("robotName: ") + 11).Split('\n')[0].Trim();
+		Assert.Equal(design, File.ReadAllText(export));
 		string printed = Printed(() => Run("hold LeftShift", "key S", "release LeftShift"));
 		Assert.Contains(Find<Robot>().SaveToString().Replace('\n', ' '), printed);
 
@@ -85,13 +89,18 @@ public class FlowTests : GameTest
 		Run("release Tab", "frames 1");
 		Assert.Equal(1f, Time.timeScale);
 
+		Run("tap Start", "tap Reset", "frames 1");
+		Assert.Single(Find<Robot>().GetComponentsInChildren<Part>());
 		Run("hold LeftControl", "key I", "release LeftControl");
 		Assert.False(Global.builders[0].gameObject.active);
 		Assert.Contains(GUI.lastFrameControls, c => c.kind == "TextField");
-		int parts = Find<Robot>().GetComponentsInChildren<Part>().Length;
+		// A point of the full-width field between the builder's Reset and Save buttons.
+		Run("click 435 748", "type " + export);
 		MenuSteps.ClickGui("OK");
+		Run("frames 1");
 		Assert.True(Global.builders[0].gameObject.active);
-		Assert.Equal(parts, Find<Robot>().GetComponentsInChildren<Part>().Length);
+		Assert.Equal(design, Find<Robot>().SaveToString());
+		Assert.Equal(Robot.State.Freeze, Find<Robot>().state);
 		Assert.Empty(GUI.lastFrameControls);
 	}
 }
