@@ -178,7 +178,7 @@ public static partial class ExampleHost
 		trollyWheel.AddComponent<Rigidbody>();
 		AddTo<PartTrollyWheel>(trolly).wheelHingeJoint = trollyWheel.AddComponent<HingeJoint>();
 
-		return new[]
+		var parts = new List<Part>
 		{
 			core,
 			MakePart(Part.Name.Girder4x1, Part.Type.Girder, ConnectionType.ParentBody, new Vector3(0.25f, 1f, 0.25f), sides),
@@ -189,6 +189,19 @@ public static partial class ExampleHost
 			With<PartBeam>(MakePart(Part.Name.Beam4, Part.Type.Beam, ConnectionType.HingeJointX, new Vector3(0.25f, 1f, 0.25f), Vector3.up)),
 			With<PartCamera>(MakePart(Part.Name.Panel1, Part.Type.Panel, ConnectionType.Parent, new Vector3(0.5f, 0.125f, 0.5f), Vector3.up)),
 		};
+		// Input groups B-D get copies of the group A booster and motor.
+		for (int g = 1; g <= 3; g++)
+		{
+			foreach (Part a in new[] { booster, motor })
+			{
+				Part p = (Part)Object.Instantiate(a);
+				p.name = (a == booster ? Part.Name.BoosterB : Part.Name.Motor1B) + g - 1;
+				p.gameObject.name = p.name.ToString();
+				p.inputGroup = Part.InputGroup.A + g;
+				parts.Add(p);
+			}
+		}
+		return parts.ToArray();
 	}
 
 	static PartPlacementTester Tester(string name, Transform parent, bool autoRotate)

@@ -151,13 +151,15 @@ public class BuildTests : BuildKit
 		Run("tap TrayRight");
 		Assert.Contains("Part0: [Girder2x1] 50/50", Screen());
 		Run("tap TrayRight");
+		Assert.Contains("Part0: [BoosterB] 50/50", Screen());
+		Run("tap TrayRight");
 		Assert.Contains("Part0: [Girder4x1] 50/50", Screen());
 		Run("tap TrayLeft");
-		Assert.Contains("Part6: [Panel1] 50/50", Screen());
+		Assert.Contains("Part5: [Motor1D] 50/50", Screen());
 		Pad("Joy1Axis6", 1);
-		Assert.Contains("Part0: [Girder2x1] 50/50 (selected)", Screen());
+		Assert.Contains("Part0: [BoosterB] 50/50 (selected)", Screen());
 		Pad("Joy1Axis6", -1);
-		Assert.Contains("Part6: [Core] 50/50 (selected)", Screen());
+		Assert.Contains("Part6: [Panel1] 50/50 (selected)", Screen());
 	}
 
 	[Fact]

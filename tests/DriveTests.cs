@@ -150,6 +150,23 @@ public class DriveTests : DrivePlay
 	}
 
 	[Fact]
+	public void BoostersAndMotorsOfGroupsBToDAnswerTheirOwnKeys()
+	{
+		// Rover with its booster as BoosterB and its motor as Motor1C.
+		Play("Sandbox", Rover.Replace(";4|", ";32|").Replace(";26|", ";36|"));
+		Robot robot = Robot();
+		Run("hold Z", "hold R", "frames 2");
+		Assert.Equal(100f, robot.boostEnergy.energy);
+		Assert.Equal(0, System.Math.Sign(Parts<PartMotor>()[0].rigidbody.angularVelocity.y));
+		Run("release Z", "release R", "hold X", "hold Y", "frames 2");
+		Assert.Equal(5000f, robot.rigidbody.velocity.z, 1);
+		Assert.True(robot.boostEnergy.energy < 100f);
+		Assert.True(Parts<PartMotor>()[0].rigidbody.angularVelocity.y > 0);
+		Run("release Y", "hold H", "frames 6");
+		Assert.True(Parts<PartMotor>()[0].rigidbody.angularVelocity.y < 0);
+	}
+
+	[Fact]
 	public void BoosterLaunchesOnlyWhenFullThenHoldsWithATrail()
 	{
 		Play("Sandbox", Rover);
