@@ -1214,7 +1214,8 @@ public class Builder : MonoBehaviour
 
             rotationPartPlacementTester.IgnoreCollisions(selectedPart.gameObject, true);
 
-            // only have to do this once; the core hangs from no connector, so it is tested where it stands
+            // only have to do this once; the core hangs from no connector, so it is tested where
+            // it stands
             rotationPartPlacementTester.Set(selectedPart.name, selectedPart.connectTo != null ? selectedPart.connectTo : selectedPart.GetConnectorByID(0));
             if (selectedPart.connectTo == null) rotationPartPlacementTester.transform.position = selectedPart.transform.position;
 

@@ -144,7 +144,7 @@ public class Robot : StateMachine<Robot.State>
 		{
 			PrepareForPlay();
 			Play();
-			// Shown only now, so the in-game menu finds this robot with its parts, not the dead one.
+			// Shown here, so the in-game menu finds this robot with its parts, not the dead one.
 			Global.guiManagers[this.index].SetMenuGroup(MenuGroupName.InGame);
 		}
 	}
@@ -419,7 +419,7 @@ public class Robot : StateMachine<Robot.State>
 
             }
 
-            // The existing parts go only once the version is accepted, so a refused string keeps them.
+            // The existing parts go once the version is accepted, so a refused string keeps them.
             if (index == 1) DestroyChildren(); //get rid of existing parts
 
             // Fields: 0 name, 1-3 local position, 4-6 local euler angles, 7 colour index, 8 id, 9
