@@ -79,17 +79,6 @@ public class Scene : MonoBehaviour
 			Battle battle = (Battle)FindObjectOfType(typeof(Battle));
 			if(battle != null)
 			{
-				battle.robots = new Robot[Global.numPlayers];
-				battle.robotControllers = new RobotController[Global.numPlayers];
-				for(int i=0; i<Global.numPlayers; i++)
-				{
-					battle.robots[i] = Global.GetRobotByIndex(i);
-					if(battle.robots[i] != null)
-					{
-						battle.robotControllers[i] = battle.robots[i].controller;
-					}
-				}
-				battle.cameraControls = Global.cameraControls;
 				battle.builders = Global.builders;
 			}
 		}

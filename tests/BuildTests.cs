@@ -54,7 +54,7 @@ public abstract class BuildKit : GameTest
 		{
 			foreach (Vector3 d in new[] { Cam.transform.up, Cam.transform.right })
 			{
-				Vector3 s = Cam.WorldToScreenPoint(b.center + Vector3.Scale(d, b.extents) * f);
+				Vector3 s = Cam.WorldToScreenPoint(b.center + Vector3.Scale(d, b.size / 2) * f);
 				RaycastHit hit;
 				if (Physics.Raycast(Cam.ScreenPointToRay(s), out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("ConnectorSelect")) && hit.collider.transform.parent == c.transform)
 				{
@@ -226,6 +226,11 @@ public class BuildTests : BuildKit
 		Assert.Contains("Part2: [Girder4x1] 1/2", Screen());
 	}
 
+	static float Turned(Vector3 a, Vector3 b)
+	{
+		return System.MathF.Acos(Mathf.Clamp(Vector3.Dot(a, b), -1f, 1f)) * Mathf.Rad2Deg;
+	}
+
 	[Theory]
 	[InlineData(20f, 45f)]
 	[InlineData(0.42f, 90f)]
@@ -234,9 +239,9 @@ public class BuildTests : BuildKit
 	{
 		Sandbox();
 		Part wheel = Place(1, Bot.GetCorePart(), 2);
-		Quaternion before = wheel.transform.rotation;
+		Vector3 before = wheel.transform.forward;
 		Run(System.FormattableString.Invariant($"place PushObject 0.375 0.5 {crateZ + 0.5f}"), "tap Rotate", "seconds 0.5");
-		Assert.Equal(turned, Quaternion.Angle(before, wheel.transform.rotation), 1);
+		Assert.Equal(turned, Turned(before, wheel.transform.forward), 1);
 	}
 
 	[Fact]
@@ -247,10 +252,10 @@ public class BuildTests : BuildKit
 		Part wheel = Place(0, core, 2);
 		Click(At(core));
 		Run("tap Rotate", "seconds 0.5");
-		Assert.Equal(90f, Quaternion.Angle(Quaternion.identity, core.transform.rotation), 1);
+		Assert.Equal(90f, Turned(Vector3.forward, core.transform.forward), 1);
 		Assert.Equal(0f, wheel.transform.localPosition.x, 2);
 		Run("tap Rotate", "seconds 0.5");
-		Assert.Equal(180f, Quaternion.Angle(Quaternion.identity, core.transform.rotation), 1);
+		Assert.Equal(180f, Turned(Vector3.forward, core.transform.forward), 1);
 	}
 
 	[Fact]

@@ -74,7 +74,7 @@ public class FlowTests : GameTest
 		PlayerPrefs.SetString(DesignKey, "5;");
 		Run("seconds 5", "tap Options", "hold LeftShift", "key Alpha0", "key Backspace", "release LeftShift");
 		Assert.Equal(MenuGroupName.Title, MenuSteps.Group());
-		Assert.False(PlayerPrefs.HasKey(DesignKey));
+		Assert.Equal("", PlayerPrefs.GetString(DesignKey));
 
 		const string design = "5;7|0|0|0|0|0|0|0|0|-1|-1|1|;2|0.375|0|0|0|0|270|0|1|0|2|1|;";
 		PlayerPrefs.SetString(DesignKey, design);

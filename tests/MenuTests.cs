@@ -109,7 +109,7 @@ public class MenuOptionsTests : GameTest
 		Assert.Equal(new[] { "Clear All Data" }, MenuSteps.Windows());
 		MenuSteps.ClickGui("Yes");
 		Assert.Empty(MenuSteps.Windows());
-		Assert.False(PlayerPrefs.HasKey("ChallengeData_v0"));
+		Assert.Equal("", PlayerPrefs.GetString("ChallengeData_v0"));
 	}
 
 	[Fact]

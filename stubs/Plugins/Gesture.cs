@@ -1,4 +1,5 @@
-// Stand-in for the gesture plug-in: raises static mouse and touch events from the engine's Input each frame.
+// Stand-in for the gesture plug-in: raises its static mouse events from the engine's Input each frame; the
+// touch, pinch and rotate events are declared for the game's handlers and never raised, as no touches are fed.
 using System;
 using UnityEngine;
 
@@ -21,8 +22,6 @@ public class Gesture : MonoBehaviour
 	public static event Action<float> onPinchE, onRotateE;
 
 	Vector2 lastMouse;
-	bool hadTwoTouches;
-	float lastDistance, lastAngle;
 
 	void Update()
 	{
@@ -44,49 +43,5 @@ public class Gesture : MonoBehaviour
 		}
 		lastMouse = mouse;
 
-		for (int i = 0; i < Input.touchCount; i++)
-		{
-			Touch touch = Input.GetTouch(i);
-			if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
-			{
-				continue;
-			}
-			if (touch.phase == TouchPhase.Began && onTouchDownE != null)
-			{
-				onTouchDownE(touch.position);
-			}
-			if (onTouchE != null)
-			{
-				onTouchE(touch.position);
-			}
-			if (touch.phase == TouchPhase.Moved && onDraggingE != null)
-			{
-				onDraggingE(new DragInfo(touch.position, touch.deltaPosition));
-			}
-		}
-
-		bool twoTouches = Input.touchCount >= 2;
-		if (twoTouches)
-		{
-			float dx = Input.GetTouch(1).position.x - Input.GetTouch(0).position.x;
-			float dy = Input.GetTouch(1).position.y - Input.GetTouch(0).position.y;
-			float distance = (float)Math.Sqrt(dx * dx + dy * dy);
-			float angle = (float)(Math.Atan2(dy, dx) * 180.0 / Math.PI);
-			if (hadTwoTouches)
-			{
-				float turn = ((angle - lastAngle) % 360f + 540f) % 360f - 180f;
-				if (distance != lastDistance && onPinchE != null)
-				{
-					onPinchE(distance - lastDistance);
-				}
-				if (turn != 0f && onRotateE != null)
-				{
-					onRotateE(turn);
-				}
-			}
-			lastDistance = distance;
-			lastAngle = angle;
-		}
-		hadTwoTouches = twoTouches;
 	}
 }

@@ -8,8 +8,7 @@ namespace UnityEngine
 		public float fieldOfView = 60;
 		public bool orthographic;
 		public float orthographicSize = 5;
-		public float nearClipPlane = 0.3f, farClipPlane = 1000;
-		public float depth;
+		public float nearClipPlane = 0.3f;
 		public Rect rect = new Rect(0, 0, 1, 1);
 
 		public static Camera main

@@ -17,13 +17,6 @@ namespace UnityEngine
 			set { gameObject.name = value; }
 		}
 
-		public string tag
-		{
-			get { return gameObject.tag; }
-			set { gameObject.tag = value; }
-		}
-
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
@@ -33,28 +26,23 @@ namespace UnityEngine
 			gameObject.SendMessage(methodName, value, options);
 		}
 
-		public void SendMessage(string methodName, SendMessageOptions options) { gameObject.SendMessage(methodName, null, options); }
-
 		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			gameObject.BroadcastMessage(methodName, parameter, options);
 		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { gameObject.BroadcastMessage(methodName, null, options); }
 
 		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			gameObject.SendMessageUpwards(methodName, value, options);
 		}
 
+		public void SendMessageUpwards(string methodName, SendMessageOptions options) { gameObject.SendMessageUpwards(methodName, null, options); }
+
 		public Rigidbody rigidbody { get { return gameObject.rigidbody; } }
 		public Collider collider { get { return gameObject.collider; } }
 		public Renderer renderer { get { return gameObject.renderer; } }
 		public AudioSource audio { get { return gameObject.audio; } }
-		public Camera camera { get { return gameObject.camera; } }
-		public Light light { get { return gameObject.light; } }
 		public HingeJoint hingeJoint { get { return gameObject.hingeJoint; } }
-		public ParticleSystem particleSystem { get { return gameObject.particleSystem; } }
 	}
 
 	public class Behaviour : Component
@@ -94,16 +82,11 @@ namespace UnityEngine
 			Host.invokes.Add(new Host.Invocation { target = this, name = methodName, due = Host.time + time, repeat = repeatRate });
 		}
 
-		public void CancelInvoke()
-		{
-			CancelInvoke(null);
-		}
-
 		public void CancelInvoke(string methodName)
 		{
 			foreach (Host.Invocation inv in Host.invokes)
 			{
-				if (ReferenceEquals(inv.target, this) && (methodName == null || inv.name == methodName))
+				if (ReferenceEquals(inv.target, this) && inv.name == methodName)
 				{
 					inv.cancelled = true;
 				}

@@ -464,7 +464,6 @@ namespace UnityEngine
 		public static void SetMousePosition(Vector3 p) { Input.mousePosition = p; }
 		public static void SetAxis(string name, float value) { Input.axes[name] = value; }
 		public static void SetInputString(string s) { Input.inputString = s ?? ""; }
-		public static void SetTouches(Touch[] t) { Input.touchList = t ?? new Touch[0]; }
 
 		public static void SetScreen(int width, int height)
 		{

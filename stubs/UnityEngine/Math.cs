@@ -77,7 +77,6 @@ namespace UnityEngine
 		}
 
 		public void Normalize() { this = normalized; }
-		public void Set(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
@@ -163,11 +162,6 @@ namespace UnityEngine
 
 		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 		static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float d = MathF.Min(MathF.Abs(Dot(a, b)), 1f);
-			return d > 1f - 1e-6f ? 0 : 2f * MathF.Acos(d) * Mathf.Rad2Deg;
-		}
 
 		public static Quaternion FromToRotation(Vector3 from, Vector3 to)
 		{
@@ -267,11 +261,6 @@ namespace UnityEngine
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
 
-		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 1f - 1e-6f; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
-
-		public override bool Equals(object o) { return o is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w; }
-		public override int GetHashCode() { return HashCode.Combine(x, y, z, w); }
 		public override string ToString()
 		{
 			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
@@ -461,9 +450,6 @@ namespace UnityEngine
 			dist = -Vector3.Dot(n, inPoint);
 		}
 
-		public Vector3 normal { get { return n; } }
-		public float distance { get { return dist; } }
-
 		public bool Raycast(Ray ray, out float enter)
 		{
 			float vd = Vector3.Dot(ray.direction, n), od = -Vector3.Dot(ray.origin, n) - dist;
@@ -488,7 +474,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 center { get { return c; } }
-		public Vector3 extents { get { return e; } }
 		public Vector3 size { get { return e * 2; } }
 		public Vector3 min { get { return c - e; } }
 		public Vector3 max { get { return c + e; } }

@@ -65,11 +65,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			Host.DestroyNow(obj);
-		}
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;

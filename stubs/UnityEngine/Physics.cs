@@ -8,7 +8,6 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		static readonly Dictionary<string, int> layers = new Dictionary<string, int>();
-		public int value;
 
 		public static int NameToLayer(string layerName)
 		{
@@ -36,7 +35,6 @@ namespace UnityEngine
 		public float distance;
 		public Collider collider;
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public struct ContactPoint
@@ -50,8 +48,6 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get; internal set; }
 		public Vector3 relativeVelocity { get; internal set; }
 		public ContactPoint[] contacts { get; internal set; }
-		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 		public Component other { get { return rigidbody != null ? (Component)rigidbody : collider; } }
 	}
 

@@ -131,7 +131,7 @@ namespace UnityEngine
 
 	public enum TextureFormat
 	{
-		RGB24 = 3, RGBA32 = 4
+		RGB24 = 3
 	}
 
 	public class Texture2D : Texture
@@ -245,12 +245,12 @@ namespace UnityEngine
 
 	public enum TextAnchor
 	{
-		UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
+		UpperCenter = 1
 	}
 
 	public enum TextAlignment
 	{
-		Left, Center, Right
+		Center = 1
 	}
 
 	public class TextMesh : Component

@@ -103,14 +103,10 @@ namespace UnityEngine
 
 		public static void SetString(string key, string value) { prefs[key] = value ?? ""; }
 		public static void SetInt(string key, int value) { prefs[key] = value; }
-		public static void SetFloat(string key, float value) { prefs[key] = value; }
 		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
 		public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-		public static float GetFloat(string key, float defaultValue = 0) { return Get(key, defaultValue); }
-		public static bool HasKey(string key) { return prefs.ContainsKey(key); }
 		public static void DeleteKey(string key) { prefs.Remove(key); }
 		public static void DeleteAll() { prefs.Clear(); }
-		public static void Save() { }
 
 		static T Get<T>(string key, T defaultValue)
 		{
@@ -140,9 +136,8 @@ namespace UnityEngine
 		{
 			foreach (var p in prefs)
 			{
-				string type = p.Value is int ? "int" : p.Value is float ? "float" : "string";
-				string value = p.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(p.Value, CultureInfo.InvariantCulture);
-				yield return type + "\t" + Escape(p.Key) + "\t" + Escape(value);
+				string type = p.Value is int ? "int" : "string";
+				yield return type + "\t" + Escape(p.Key) + "\t" + Escape(Convert.ToString(p.Value, CultureInfo.InvariantCulture));
 			}
 		}
 
@@ -160,10 +155,6 @@ namespace UnityEngine
 				{
 					prefs[key] = int.Parse(value, CultureInfo.InvariantCulture);
 				}
-				else if (parts[0] == "float")
-				{
-					prefs[key] = float.Parse(value, CultureInfo.InvariantCulture);
-				}
 				else
 				{
 					prefs[key] = value;
@@ -178,7 +169,6 @@ namespace UnityEngine
 
 		public static float value { get { return (float)rng.NextDouble(); } }
 		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
-		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
 	}
 
 	public enum SendMessageOptions
@@ -205,11 +195,9 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
 	}
 
 	public class YieldInstruction

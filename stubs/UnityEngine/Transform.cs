@@ -134,11 +134,6 @@ namespace UnityEngine
 			return Divide(Quaternion.Inverse(lr) * (p - lp), ls);
 		}
 
-		public Vector3 TransformDirection(Vector3 d)
-		{
-			return rotation * d;
-		}
-
 		public void Rotate(Vector3 eulerAngles)
 		{
 			lr = Norm(lr * Quaternion.Euler(eulerAngles));
