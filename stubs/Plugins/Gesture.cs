@@ -42,6 +42,5 @@ public class Gesture : MonoBehaviour
 			}
 		}
 		lastMouse = mouse;
-
 	}
 }
