@@ -1192,7 +1192,7 @@ public class Builder : MonoBehaviour
             // that others hang from would leave them misplaced.
             if (selectedPart.type == Part.Type.Core || !robot.IsAnyPartConnectedTo(selectedPart))
             {
-                StartCoroutine(CoRotatePart(angle));
+                StartCoroutine(CoRotatePart(selectedPart, angle));
             }
         }
     }
@@ -1204,9 +1204,10 @@ public class Builder : MonoBehaviour
     /// until the tester reports no overlap, so one press can skip past blocked orientations. With
     /// angle 45 and 8 steps the last try is a full 360, back to the starting rotation. The
     /// isRotatingPart flag makes any press that arrives while a test is running do nothing instead
-    /// of starting a second test.
+    /// of starting a second test. The part selected at the press is the one tested and turned,
+    /// even when the selection changes while the test waits.
     /// </summary>
-    private IEnumerator CoRotatePart(float angle)
+    private IEnumerator CoRotatePart(Part selectedPart, float angle)
     {
         if (!isRotatingPart) {
 

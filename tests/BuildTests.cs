@@ -180,6 +180,15 @@ public class BuildTests : BuildKit
 		Run("key Joystick1Button0");
 		Part wheel = Parts.Single(p => p.name == Part.Name.Wheel1);
 		Assert.Same(Bot.GetCorePart().GetConnectorByID(2), wheel.connectTo);
+		// The bumper turns the part under the camera, though the stick moves back onto the core
+		// while the turn is tested.
+		Run("axis Joy1Axis1 1", "axis P1H 1", "frames 1", "axis Joy1Axis1 0", "axis P1H 0", "seconds 0.5");
+		Assert.Same(wheel, Bld.GetSelectedPart());
+		Vector3 before = wheel.transform.forward;
+		Run("axis Joy1Axis1 -1", "axis P1H -1", "key Joystick1Button5", "axis Joy1Axis1 0", "axis P1H 0", "seconds 0.5");
+		Assert.Same(Bot.GetCorePart(), Bld.GetSelectedPart());
+		Assert.Equal(45f, Turned(before, wheel.transform.forward), 1);
+		Assert.Equal(0f, Turned(Vector3.forward, Bot.GetCorePart().transform.forward), 1);
 	}
 
 	[Fact]
