@@ -142,7 +142,6 @@ public class Robot : StateMachine<Robot.State>
 		
 		if (playOnStart)
 		{
-			PrepareForPlay();
 			Play();
 			// Shown here, so the in-game menu finds this robot with its parts, not the dead one.
 			Global.guiManagers[this.index].SetMenuGroup(MenuGroupName.InGame);

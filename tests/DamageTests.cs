@@ -28,6 +28,7 @@ public class DamageTests : DrivePlay
 		Assert.Equal(global::Robot.State.Idle, again.state);
 		Assert.Equal(100f, again.health);
 		Assert.Equal(6, again.GetComponentsInChildren<Part>().Length);
+		Assert.Equal(6, again.parts.Count);
 		Assert.Equal(MenuGroupName.InGame, Global.guiManagers[0].GetCurrentMenuGroupName());
 		Axes(0, 1f);
 		Run("frames 2");
