@@ -171,9 +171,9 @@ public class MenuInGame : MonoBehaviour {
 	}
 	
 	private void LateUpdate(){		
-		// Inputs are sent once per frame and then reset, so a button counts only while it is
-		// touched that frame.
-		robot.controller.TouchMove(moveDir, boosts, motors, shoot, flipRight, flipLeft);
+		// Inputs are sent to the player's robot, when there is one, once per frame and then reset,
+		// so a button counts only while it is touched that frame.
+		if(robot!=null)robot.controller.TouchMove(moveDir, boosts, motors, shoot, flipRight, flipLeft);
 		moveDir = Vector2.zero;
 		for(int i=0; i<boosts.Length; i++)boosts[i] = false;
 		for(int i=0; i<motors.Length; i++)motors[i] = 0f;
