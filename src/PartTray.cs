@@ -132,6 +132,8 @@ public class PartTray : MonoBehaviour
 		}
 
 		// If the page's first slot is None, index 0 is still returned, so None can come back here.
+		if (selectedPartIndex < 0) selectedPartIndex = 0;
+
 		Part.Name nextPartName = partTrayPages[currentPage].partNames[selectedPartIndex];
 		RefreshHighlights(nextPartName);
 		
