@@ -129,7 +129,7 @@ public class Goal : MonoBehaviour
 				// level.
 				canWin = false;
 			}
-			else if(touchingGoalObjects.Count < goalObjects.Count)
+			else if(!goalObjects.TrueForAll(touchingGoalObjects.Contains))
 			{
 				success = false;
 			}

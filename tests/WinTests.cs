@@ -78,4 +78,17 @@ public class WinTests : DrivePlay
 		Run("seconds 0.5");
 		Assert.Equal(MenuGroupName.Win, Menu());
 	}
+
+	[Fact]
+	public void EveryGoalObjectMustReachTheGoalHoweverManyCollidersOneHas()
+	{
+		Play("Challenge1");
+		GameObject crate = new GameObject("Crate");
+		crate.AddComponent<BoxCollider>();
+		crate.AddComponent<BoxCollider>();
+		crate.AddComponent<Rigidbody>().isKinematic = true;
+		Find<Goal>().goalObjects.AddRange(new[] { crate, new GameObject("Far") });
+		Run("place Crate 1 1 14", "place Robot1 0 0.5 14", "frames 2");
+		Assert.Equal(MenuGroupName.InGame, Menu());
+	}
 }
