@@ -54,7 +54,7 @@ public class Robobase : MonoBehaviour
 
 		string nameList = PlayerPrefs.GetString(robobaseNameListKey);
 
-		string[] readNames = nameList.Split(new char[] { ';' });
+		string[] readNames = nameList.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
 		foreach (string r in readNames)
 		{
