@@ -40,15 +40,15 @@ public class VirtualStick : MonoBehaviour
     {
         Vector3 dir;
         dir = cube.localPosition - bg.localPosition;
-        // After normalising, any nonzero offset has length 1, so only an exact zero offset falls
-        // under the dead zone.
-        dir.Normalize();
+        // An offset shorter than the dead zone gives no direction; a longer one is normalised.
         if (dir.magnitude < deadZone)
         {
             return Vector3.zero;
         }
-        // With clampToStraights unread, snapping always applies: within about 37 degrees of an
-        // axis (dot above 0.8) the axis is returned.
+        dir.Normalize();
+        // With clampToStraights set, within about 37 degrees of an axis (dot above 0.8) the axis
+        // is returned.
+        if (!clampToStraights) return dir;
         if (Vector3.Dot(dir, Vector3.up) > clampDot)
         {
             return Vector3.up;
