@@ -277,6 +277,8 @@ public class GameEventTracker : MonoBehaviour
 		sendTex.Apply();
 		
 	    byte[] bytes= sendTex.EncodeToPNG();
+	    Destroy(tex);
+	    Destroy(sendTex);
 	    WWWForm form = new WWWForm();
 	    form.AddBinaryData("media", bytes, screenshotFileNameStart+screenshotCounter+".png", "image/png");
 	    Debug.Log("upload started");
