@@ -132,7 +132,7 @@ public static partial class ExampleHost
 		combined.AddComponent<MeshFilter>().mesh = new Mesh();
 		for (int i = 0; i < 2; i++)
 		{
-			Rend("Block" + i, combined.transform, Vector3.right * i).gameObject.AddComponent<MeshFilter>().mesh = new Mesh();
+			Rend("Block" + i, combined.transform, Vector3.right * i).gameObject.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { Vector3.zero } };
 		}
 		combined.AddComponent<CombineMeshes>();
 		Box("Lava", null, new Vector3(4f, 0.05f, -8f), new Vector3(2f, 0.1f, 2f), "Default", true).AddComponent<TriggerDamage>().damage = new Damage(20f);

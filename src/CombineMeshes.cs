@@ -14,7 +14,7 @@ public class CombineMeshes : MonoBehaviour
 
 		for(int i = 0; i < meshFilters.Length; i++) {
 			combine[i].mesh = meshFilters[i].sharedMesh;
-			combine[i].transform = meshFilters[i].transform.localToWorldMatrix;
+			combine[i].transform = transform.worldToLocalMatrix * meshFilters[i].transform.localToWorldMatrix;
 			meshFilters[i].gameObject.active = false;
 		}
 		

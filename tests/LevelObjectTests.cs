@@ -90,7 +90,7 @@ public class LevelObjectTests : DrivePlay
 		Run("frames 3");
 		Assert.Equal(new Vector3(6f, 3f, 14f), Named("Crate(Clone)").transform.position);
 		Assert.Equal(0, Count("Block0") + Count("Block1"));
-		Assert.NotNull(Named("Combined").GetComponent<MeshFilter>().mesh);
+		Assert.Equal(new[] { Vector3.zero, Vector3.right }, Named("Combined").GetComponent<MeshFilter>().mesh.vertices);
 		Rigidbody push = Named("PushObject").rigidbody;
 		Assert.True(push.isKinematic);
 		Run("seconds 1.5", "tap Start", "tap Play", "seconds 3.1");

@@ -111,6 +111,15 @@ namespace UnityEngine
 			}
 		}
 
+		public Matrix4x4 worldToLocalMatrix
+		{
+			get
+			{
+				Matrix4x4 m = Matrix4x4.Scale(new Vector3(1 / ls.x, 1 / ls.y, 1 / ls.z)) * Matrix4x4.TRS(Quaternion.Inverse(lr) * -lp, Quaternion.Inverse(lr), Vector3.one);
+				return par is null ? m : m * par.worldToLocalMatrix;
+			}
+		}
+
 		public IEnumerator GetEnumerator()
 		{
 			return children.ToArray().GetEnumerator();
