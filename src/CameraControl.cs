@@ -367,16 +367,16 @@ public class CameraControl : StateMachine<CameraControl.State>
 	
 	public void FollowRobot(Robot robot)
 	{
-		followingRobot = robot;
 		PartCamera firstPartCamera = robot.GetFirstPartCamera();
 		if(firstPartCamera != null) {
-			// A robot with a part camera takes the whole rig as a child and returns early, so no
-			// zoom or angle tween runs.
+			// A robot with a part camera takes the whole rig as a child and returns early, so the
+			// rig rides the part without being followed and no zoom or angle tween runs.
 			transform.parent = firstPartCamera.transform;
 			transform.localPosition = Vector3.zero;
 			transform.localRotation = Quaternion.identity;
 			return;
 		}
+		followingRobot = robot;
 		
 		Zoom(-8.0f, 0.5f);
 		

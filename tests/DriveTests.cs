@@ -247,4 +247,16 @@ public class DriveTests : DrivePlay
 		Assert.Equal(2, changes);
 		Assert.StartsWith(lamp.light.enabled ? "LightOn" : "LightOff", lamp.renderer.sharedMaterial.name);
 	}
+
+	[Fact]
+	public void APartCameraCarriesTheCameraRig()
+	{
+		// Tank with a camera panel on top instead of the gun.
+		Play("Sandbox", Tank.Replace(";16|0|0.375|", ";31|0|0.3125|"));
+		Run("seconds 1");
+		Transform rig = Global.cameraControls[0].transform;
+		Assert.Same(Parts<PartCamera>()[0].transform, rig.parent);
+		Assert.Equal(0f, rig.localPosition.magnitude, 3);
+	}
+
 }
