@@ -693,7 +693,10 @@ public class CameraControl : StateMachine<CameraControl.State>
 				empty.eulerAngles = euler;
 			} else if(cameraFacingType == CameraFacingType.Behind) {
 			} else if(cameraFacingType == CameraFacingType.RobotVelocity) {
-				EmptyFaceDirection(followingRobot.rigidbody.velocity);
+				// A standing robot gives no direction, so the last heading is kept.
+				if(followingRobot.rigidbody.velocity != Vector3.zero) {
+					EmptyFaceDirection(followingRobot.rigidbody.velocity);
+				}
 			} else if(cameraFacingType == CameraFacingType.RobotAverageVelocity) {
 
 				// Average things

@@ -259,4 +259,13 @@ public class DriveTests : DrivePlay
 		Assert.Equal(0f, rig.localPosition.magnitude, 3);
 	}
 
+	[Fact]
+	public void VelocityFacingKeepsItsHeadingWhileTheRobotStands()
+	{
+		Global.database.challengeDatas[0].cameraFacingType = CameraFacingType.RobotVelocity;
+		Play("Challenge1", Rover);
+		// The shot's recoil backs the robot off; the respawned robot stands still.
+		Run("key Space", "seconds 2", "key K", "seconds 4.5");
+		Assert.Equal(180f, Global.cameraControls[0].transform.eulerAngles.y, 0);
+	}
 }
