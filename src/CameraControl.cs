@@ -417,12 +417,12 @@ public class CameraControl : StateMachine<CameraControl.State>
 		RaycastHit hit;
 		int layerMask = 1 << LayerMask.NameToLayer("Obstruction");
  		// The ray runs back from the pivot toward the camera for the zoom distance, against the
- 		// Obstruction layer only. On a hit, the camera's z is pulled to the hit point instead of
- 		// easing out.
+ 		// Obstruction layer only. On a hit, the camera is pulled along the ray to the hit point
+ 		// instead of easing out.
  		if(Physics.Raycast(ray, out hit, -zoomTarget, layerMask)) {
 			Vector3 diff = hit.point - camera.transform.position;
 			Vector3 newPos = camera.transform.position;
-			newPos.z = hit.point.z;
+			newPos += diff;
 			camera.transform.position = newPos;
 		} else {
 			float zoomSpeed = 1.0f;

@@ -203,6 +203,16 @@ public class BuildTests : BuildKit
 	}
 
 	[Fact]
+	public void AnObstructionPullsTheCameraInAlongItsView()
+	{
+		Sandbox();
+		Pad("XPCTriggers1", -1);
+		Run("seconds 1", "place PushObject 1.6 1.5 0", "frames 1");
+		// Yawed to face -x, the camera is up along +x; the crate's near face is at x 1.1.
+		Assert.Equal(1.1f, Cam.transform.position.x, 2);
+	}
+
+	[Fact]
 	public void DeleteTakesEverythingHangingFromThePartFarthestFirstAndUndoBringsItBack()
 	{
 		Challenge();
