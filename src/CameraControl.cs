@@ -225,7 +225,7 @@ public class CameraControl : StateMachine<CameraControl.State>
 			iTween.Stop(gameObject);
 			iTween.Stop(yaw.gameObject);
 			iTween.Stop(pitch.gameObject);
-			Robot robot3 = (Robot) FindObjectOfType(typeof(Robot));
+			Robot robot3 = Global.GetRobotByIndex(index);
 			if(robot3 != null) {
 				iTween.MoveTo(
 					gameObject,
