@@ -604,9 +604,9 @@ public class CameraControl : StateMachine<CameraControl.State>
 				}
 			}
 			
-			// holdTime is shared by both sticks and resets only when neither is pushed.
-			if(controlDirection == Vector3.zero &&
-				controlDirection2 == Vector3.zero) {
+			// holdTime is shared by both sticks and resets only when neither is pushed past 0.6.
+			if(controlDirection.magnitude <= 0.6f &&
+				controlDirection2.magnitude <= 0.6f) {
 				holdTime = 0;
 				holdTimeMoves = 0;
 			}
