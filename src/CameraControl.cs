@@ -225,7 +225,7 @@ public class CameraControl : StateMachine<CameraControl.State>
 			iTween.Stop(gameObject);
 			iTween.Stop(yaw.gameObject);
 			iTween.Stop(pitch.gameObject);
-			Robot robot3 = (Robot) FindObjectOfType(typeof(Robot));
+			Robot robot3 = Global.GetRobotByIndex(index);
 			if(robot3 != null) {
 				iTween.MoveTo(
 					gameObject,
@@ -367,16 +367,16 @@ public class CameraControl : StateMachine<CameraControl.State>
 	
 	public void FollowRobot(Robot robot)
 	{
-		followingRobot = robot;
 		PartCamera firstPartCamera = robot.GetFirstPartCamera();
 		if(firstPartCamera != null) {
-			// A robot with a part camera takes the whole rig as a child and returns early, so no
-			// zoom or angle tween runs.
+			// A robot with a part camera takes the whole rig as a child and returns early, so the
+			// rig rides the part without being followed and no zoom or angle tween runs.
 			transform.parent = firstPartCamera.transform;
 			transform.localPosition = Vector3.zero;
 			transform.localRotation = Quaternion.identity;
 			return;
 		}
+		followingRobot = robot;
 		
 		Zoom(-8.0f, 0.5f);
 		
@@ -417,12 +417,12 @@ public class CameraControl : StateMachine<CameraControl.State>
 		RaycastHit hit;
 		int layerMask = 1 << LayerMask.NameToLayer("Obstruction");
  		// The ray runs back from the pivot toward the camera for the zoom distance, against the
- 		// Obstruction layer only. On a hit, the camera's z is pulled to the hit point instead of
- 		// easing out.
+ 		// Obstruction layer only. On a hit, the camera is pulled along the ray to the hit point
+ 		// instead of easing out.
  		if(Physics.Raycast(ray, out hit, -zoomTarget, layerMask)) {
 			Vector3 diff = hit.point - camera.transform.position;
 			Vector3 newPos = camera.transform.position;
-			newPos.z = hit.point.z;
+			newPos += diff;
 			camera.transform.position = newPos;
 		} else {
 			float zoomSpeed = 1.0f;
@@ -604,9 +604,9 @@ public class CameraControl : StateMachine<CameraControl.State>
 				}
 			}
 			
-			// holdTime is shared by both sticks and resets only when neither is pushed.
-			if(controlDirection == Vector3.zero &&
-				controlDirection2 == Vector3.zero) {
+			// holdTime is shared by both sticks and resets only when neither is pushed past 0.6.
+			if(controlDirection.magnitude <= 0.6f &&
+				controlDirection2.magnitude <= 0.6f) {
 				holdTime = 0;
 				holdTimeMoves = 0;
 			}
@@ -693,7 +693,10 @@ public class CameraControl : StateMachine<CameraControl.State>
 				empty.eulerAngles = euler;
 			} else if(cameraFacingType == CameraFacingType.Behind) {
 			} else if(cameraFacingType == CameraFacingType.RobotVelocity) {
-				EmptyFaceDirection(followingRobot.rigidbody.velocity);
+				// A standing robot gives no direction, so the last heading is kept.
+				if(followingRobot.rigidbody.velocity != Vector3.zero) {
+					EmptyFaceDirection(followingRobot.rigidbody.velocity);
+				}
 			} else if(cameraFacingType == CameraFacingType.RobotAverageVelocity) {
 
 				// Average things
