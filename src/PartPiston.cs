@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Linq;
 
 public class PartPiston : MonoBehaviour {
 
@@ -28,8 +29,8 @@ public class PartPiston : MonoBehaviour {
 		moveSet.transform.localPosition = Vector3.zero;
 		moveSet.transform.localEulerAngles = Vector3.zero;
 
-		foreach(Transform t in transform) {
-			t.transform.parent = this.moveSet.transform;
+		foreach(Transform t in transform.Cast<Transform>().ToArray()) {
+			if(t != moveSet.transform) t.transform.parent = this.moveSet.transform;
 		}
 	}
 	
