@@ -145,7 +145,7 @@ public class XInput
 			// On this platform the pad arrives as buttons; GetKeyDown makes dPad nonzero only on
 			// the press frame.
 			dPad.x = (Input.GetKeyDown(GetButtonForJoystick(8)) ? 1f : 0f) + (Input.GetKeyDown(GetButtonForJoystick(7)) ? -1f : 0f);
-			dPad.y = (Input.GetKeyDown(GetButtonForJoystick(6)) ? 1f : 0f) + (Input.GetKeyDown(GetButtonForJoystick(5)) ? -1f : 0f);
+			dPad.y = (Input.GetKeyDown(GetButtonForJoystick(5)) ? 1f : 0f) + (Input.GetKeyDown(GetButtonForJoystick(6)) ? -1f : 0f);
 		}
 		
 		else if(Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor)
