@@ -24,6 +24,13 @@ public class Entity : MonoBehaviour {
 		}
 	}
 	
+	/// <summary>
+	/// A nested entity, destroyed by the topmost one, gives back the body its own Awake froze.
+	/// </summary>
+	void OnDestroy() {
+		Play();
+	}
+	
 	public void Play() {
 		if (rigidbody != null) {
 			rigidbody.isKinematic = wasKinematic;

@@ -93,7 +93,17 @@ public class LevelObjectTests : DrivePlay
 		Assert.Equal(new[] { Vector3.zero, Vector3.right }, Named("Combined").GetComponent<MeshFilter>().mesh.vertices);
 		Rigidbody push = Named("PushObject").rigidbody;
 		Assert.True(push.isKinematic);
+		// A nested entity is dropped by the one above it and does not hold its body.
+		GameObject top = new GameObject("Top");
+		top.transform.position = new Vector3(20f, 5f, 20f);
+		GameObject inner = new GameObject("Inner");
+		inner.transform.parent = top.transform;
+		inner.AddComponent<Rigidbody>();
+		inner.AddComponent<Entity>();
+		top.AddComponent<Entity>();
 		Run("seconds 1.5", "tap Start", "tap Play", "seconds 3.1");
 		Assert.False(push.isKinematic);
+		Assert.Null(inner.GetComponent<Entity>());
+		Assert.False(inner.rigidbody.isKinematic);
 	}
 }
