@@ -580,9 +580,8 @@ public class Builder : MonoBehaviour
                 Global.scene.ReadyToPlay(index);
             }
 
-            // Colour steps up and wraps from 9 to 0, while stepping down wraps from 0 to 6, so the
-            // two directions do not cycle over the same range. Each change saves an undo snapshot
-            // first.
+            // Colour steps up and wraps from 9 to 0, and stepping down wraps from 0 to 9. Each
+            // change saves an undo snapshot first.
             if (Global.xInput[index].GetButtonDown(XInput.Button.Y) && selectedPart != null)
             {
                 SaveUndoState();
@@ -609,7 +608,7 @@ public class Builder : MonoBehaviour
 
                 if (globalColorIndex < 0)
                 {
-                    globalColorIndex = 6;
+                    globalColorIndex = 9;
                 }
 
                 SetSelectedPartColor(globalColorIndex);

@@ -278,7 +278,7 @@ public class BuildTests : BuildKit
 	}
 
 	[Fact]
-	public void ColourStepsByPadWrapsUnevenlyAndReachesConnectedPartsOfTheSameType()
+	public void ColourStepsByPadWrapBothWaysAndReachConnectedPartsOfTheSameType()
 	{
 		Challenge();
 		Part girder = Place(2, Bot.GetCorePart(), 2);
@@ -287,8 +287,8 @@ public class BuildTests : BuildKit
 		Run("key Joystick1Button3");
 		Assert.Equal(new[] { 0, 1, 1 }, Parts.Select(p => p.colorIndex));
 		Run("key Joystick1Button2", "key Joystick1Button2");
-		Assert.Equal(6, girder2.colorIndex);
-		Run("key Joystick1Button3", "key Joystick1Button3", "key Joystick1Button3", "key Joystick1Button3");
+		Assert.Equal(9, girder2.colorIndex);
+		Run("key Joystick1Button3");
 		Assert.Equal(0, girder.colorIndex);
 		Run("tap Color");
 		Assert.Equal(1, girder.colorIndex);
