@@ -134,6 +134,7 @@ public class Connector : MonoBehaviour {
 						if (CanConnectWith(other)) {
 							Debug.Log("Make Connection to " + thisConnectorPart.name);
 							MakeConnectionWith(other);
+							break;
 						}
 					}
 				}

@@ -222,11 +222,15 @@ public class Global : MonoBehaviour
 	{
 		for (int i=lineLength; i < text.Length; i+=lineLength)
 		{
-			// Breaks at the first space at or after every lineLength characters; the space stays
-			// at the start of the next line. A text with no later space is left as it is.
+			// Breaks at the first space at least lineLength characters into the current line; the
+			// space stays at the start of the next line. A text with no later space is left as it
+			// is.
 			int j = text.IndexOf(" ", i);
 			if (j != -1)
+			{
 			    text = text.Substring(0, j) + '\n' + text.Substring(j, text.Length-j);
+			    i = j + 1;
+			}
 		}
 		return text;
 	}

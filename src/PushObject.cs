@@ -85,6 +85,7 @@ public class PushObject : MonoBehaviour
 
 	void LowerSoundCount()
 	{
-		pushSoundCount--;
+		// A Start may have zeroed the count while this slot was pending.
+		if (pushSoundCount > 0) pushSoundCount--;
 	}
 }
