@@ -115,7 +115,8 @@ namespace UnityEngine
 		{
 			get
 			{
-				Matrix4x4 m = Matrix4x4.Scale(new Vector3(1 / ls.x, 1 / ls.y, 1 / ls.z)) * Matrix4x4.TRS(Quaternion.Inverse(lr) * -lp, Quaternion.Inverse(lr), Vector3.one);
+				Quaternion back = Quaternion.Inverse(lr);
+				Matrix4x4 m = Matrix4x4.Scale(Divide(Vector3.one, ls)) * Matrix4x4.TRS(back * -lp, back, Vector3.one);
 				return par is null ? m : m * par.worldToLocalMatrix;
 			}
 		}
