@@ -139,11 +139,11 @@ public class GUIManager : MonoBehaviour
 	
 	void TogglePopupGroups(bool on)
 	{		
-		foreach(PopupGroup menuGroup in popupGroups)
+		foreach(PopupGroup popupGroup in popupGroups)
 		{
-			if(menuGroup.gameObject != null)
+			if(popupGroup.gameObject != null)
 			{
-				menuGroup.gameObject.SetActiveRecursively(on);
+				popupGroup.gameObject.SetActiveRecursively(on);
 			}
 		}
 	}

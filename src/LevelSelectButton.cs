@@ -5,7 +5,7 @@ public class LevelSelectButton : MonoBehaviour
 	public TextMesh textMesh;
 	public int index;
 	
-	private GameObject disabledtextObject;
+	private GameObject disabledTextObject;
 	
 	protected bool _disabled;
 
@@ -28,16 +28,16 @@ public class LevelSelectButton : MonoBehaviour
 			textMesh.gameObject.renderer.material = Global.prefabs.materialFontDisabled;
 			
 			// Create new text object that appears *behind* textarea
-			if(disabledtextObject == null)
+			if(disabledTextObject == null)
 			{
-				disabledtextObject = new GameObject( "TextObject" );
-				disabledtextObject.transform.parent = transform;
-				disabledtextObject.transform.localPosition = new Vector3( 0, 0.75f, -1f );
+				disabledTextObject = new GameObject( "TextObject" );
+				disabledTextObject.transform.parent = transform;
+				disabledTextObject.transform.localPosition = new Vector3( 0, 0.75f, -1f );
 				
-				MeshRenderer renderer = disabledtextObject.AddComponent<MeshRenderer>();
+				MeshRenderer renderer = disabledTextObject.AddComponent<MeshRenderer>();
 				renderer.material = Global.prefabs.materialFontEnabled;
 					
-				TextMesh textObjectMesh = disabledtextObject.AddComponent<TextMesh>();
+				TextMesh textObjectMesh = disabledTextObject.AddComponent<TextMesh>();
 				textObjectMesh.font = Global.prefabs.fontOrbitron;
 				textObjectMesh.alignment = TextAlignment.Center;
 				textObjectMesh.anchor = TextAnchor.UpperCenter;
@@ -51,7 +51,7 @@ public class LevelSelectButton : MonoBehaviour
 			textMesh.gameObject.renderer.material = Global.prefabs.materialFontEnabled;
 			
 			// Destroy text
-			Destroy(disabledtextObject);
+			Destroy(disabledTextObject);
 		}
 	}
 	
@@ -160,14 +160,14 @@ public class LevelSelectButton : MonoBehaviour
 	/// </summary>
 	private void RefreshFromLevelData( LevelData levelData )
 	{
-		Button boxCollider = GetComponentInChildren<Button>();
+		Button button = GetComponentInChildren<Button>();
 		if(levelData != null)
 		{
 			if(levelData.name != string.Empty)
 			{
 				textMesh.text = Global.WrapText(levelData.name, 5);
-				boxCollider.message = "ButtonSelectLevel";
-				boxCollider.parameter = levelData.sceneName;
+				button.message = "ButtonSelectLevel";
+				button.parameter = levelData.sceneName;
 			}
 			else
 			{
@@ -179,11 +179,11 @@ public class LevelSelectButton : MonoBehaviour
 			Debug.LogWarning( "levelData is null..." );
 			// Text and button are cleared before deactivating, so a stale scene name cannot be
 			// selected.
-			if(textMesh && boxCollider)
+			if(textMesh && button)
 			{
 				textMesh.text = string.Empty;
-				boxCollider.message = string.Empty;
-				boxCollider.parameter = string.Empty;
+				button.message = string.Empty;
+				button.parameter = string.Empty;
 			}
 			
 			gameObject.SetActiveRecursively(false);

@@ -2,21 +2,21 @@ using UnityEngine;
 
 public class StateMachine<T> : MonoBehaviour 
 {
-	private T _t;
+	private T _state;
 	private T _stateToSet;
 	
 	public T state 
 	{
 		get 
 		{
-			return _t;
+			return _state;
 		}
 		set 
 		{
 			// Exit runs while the old value is still held and Enter after the new one, so each
 			// hook sees its own state; setting the same value again still fires both.
 			OnStateExit();
-			_t = value;
+			_state = value;
 			OnStateEnter();
 		}
 	}
