@@ -159,7 +159,7 @@ public class Builder : MonoBehaviour
         // quantity of 50.
         if (partQuantities.Count == 0)
         {
-            for (int i = 1; i < 38; ++i)
+            for (int i = 1; i < (int)Part.Name.Max; ++i)
             {
                 var partPrefab = Global.GetPartPrefabByName((Part.Name)i);
 
@@ -217,7 +217,7 @@ public class Builder : MonoBehaviour
 
         if (partPrefab != null)
         {
-            return (int)Global.GetPartPrefabByName(partName).type;
+            return (int)partPrefab.type;
         }
 
         Debug.LogWarning("Could not get TypeInt, prefab for part: " + partName + " not found.");
@@ -446,11 +446,11 @@ public class Builder : MonoBehaviour
         if (part != null) {
             robot.SetPartColorFromIndex(part, colorIndex);
 
-            var onArcadeButtons = Global.guiManagers[index].GetComponentInChildren<ButtonColor>();
+            var buttonColor = Global.guiManagers[index].GetComponentInChildren<ButtonColor>();
 
-            if (onArcadeButtons != null)
+            if (buttonColor != null)
             {
-                onArcadeButtons.SetColorIndex(colorIndex);
+                buttonColor.SetColorIndex(colorIndex);
             }
         }
     }
@@ -462,11 +462,9 @@ public class Builder : MonoBehaviour
     /// </summary>
     private Connector GetHoverOverConnector()
     {
-        int partLayerMask = 1 << LayerMask.NameToLayer("Connector");
+        int connectorLayerMask = 1 << LayerMask.NameToLayer("Connector");
 
-        Collider[] hitColliders = null;
-
-        hitColliders = Physics.OverlapSphere(Global.cameraControls[index].transform.position, 0.1f, partLayerMask);
+        Collider[] hitColliders = Physics.OverlapSphere(Global.cameraControls[index].transform.position, 0.1f, connectorLayerMask);
 
         if (lastSelectedPart != null)
         {
@@ -768,20 +766,19 @@ public class Builder : MonoBehaviour
     /// </summary>
     private int DeletePartTree(Part rootPart)
     {
-        int rootSteps = 0;
         int maxSteps = 0;
 
         List<Part> parts = new List<Part>();
 
         foreach (var part in robot.GetComponentsInChildren<Part>())
         {
-            int tmp = part.GetStepsToPart(rootPart);
+            int steps = part.GetStepsToPart(rootPart);
 
-            if (tmp > -1)
+            if (steps > -1)
             {
-                if (tmp > maxSteps)
+                if (steps > maxSteps)
                 {
-                    maxSteps = tmp;
+                    maxSteps = steps;
                 }
 
                 parts.Add(part);
@@ -814,7 +811,7 @@ public class Builder : MonoBehaviour
             selectedPart = null;
             partSelector.SelectPart(null);
 
-            int steps = DeletePartTree(part);
+            DeletePartTree(part);
         }
     }
 
@@ -825,12 +822,12 @@ public class Builder : MonoBehaviour
         // partQuantities count as a limit of 50.
         if (GetPartsLeft(partName) > 0 || GetPartsLimit(partName) <= 0)
         {
-            Part go = Global.GetPartPrefabByName(partName);
+            Part partPrefab = Global.GetPartPrefabByName(partName);
 
-            if (go != null)
+            if (partPrefab != null)
             {
                 Vector3 up = connector.transform.up;
-                Vector3 position = connector.transform.position + up * go.connectData.distance;
+                Vector3 position = connector.transform.position + up * partPrefab.connectData.distance;
 
                 Part part = connector.GetPart();
 
@@ -844,9 +841,9 @@ public class Builder : MonoBehaviour
                     // robot without it.
                     SaveUndoState();
 
-                    GameObject partGo = ((Part)Instantiate(go, position, Quaternion.identity)).gameObject;
+                    GameObject partGo = ((Part)Instantiate(partPrefab, position, Quaternion.identity)).gameObject;
 
-                    switch (go.connectData.orientation)
+                    switch (partPrefab.connectData.orientation)
                     {
                         case Orientation.Up:
                             partGo.transform.up = connector.transform.up;
@@ -995,17 +992,13 @@ public class Builder : MonoBehaviour
     {
         int partLayerMask = 1 << LayerMask.NameToLayer("Part");
 
-        Ray ray;
-
-        ray = Global.cameraControls[index].camera.ScreenPointToRay(Input.mousePosition);
+        Ray ray = Global.cameraControls[index].camera.ScreenPointToRay(Input.mousePosition);
 
         RaycastHit hitInfo;
 
         if (Physics.Raycast(ray, out hitInfo, Mathf.Infinity, partLayerMask))
         {
-            Part part = GetPartIn(hitInfo.collider.transform);
-
-            return part;
+            return GetPartIn(hitInfo.collider.transform);
         }
 
         return null;
@@ -1013,15 +1006,13 @@ public class Builder : MonoBehaviour
 
     private void MouseSelectConnector()
     {
-        int partLayerMask = 1 << LayerMask.NameToLayer("ConnectorSelect");
+        int connectorSelectLayerMask = 1 << LayerMask.NameToLayer("ConnectorSelect");
 
-        Ray ray;
-
-        ray = Global.cameraControls[index].camera.ScreenPointToRay(Input.mousePosition);
+        Ray ray = Global.cameraControls[index].camera.ScreenPointToRay(Input.mousePosition);
 
         RaycastHit hitInfo;
 
-        if (Physics.Raycast(ray, out hitInfo, Mathf.Infinity, partLayerMask))
+        if (Physics.Raycast(ray, out hitInfo, Mathf.Infinity, connectorSelectLayerMask))
         {
             // Selection colliders sit one level below their connector. The global connector
             // selection stays set only while a part is chosen to place.
@@ -1055,11 +1046,11 @@ public class Builder : MonoBehaviour
 
         if (selectedPart != null)
         {
-            var onArcadeButtons = Global.guiManagers[index].GetComponentInChildren<ButtonColor>();
+            var buttonColor = Global.guiManagers[index].GetComponentInChildren<ButtonColor>();
 
-            if (onArcadeButtons != null)
+            if (buttonColor != null)
             {
-                onArcadeButtons.SetColorIndex(selectedPart.colorIndex);
+                buttonColor.SetColorIndex(selectedPart.colorIndex);
             }
         }
 
@@ -1106,17 +1097,15 @@ public class Builder : MonoBehaviour
     /// </summary>
     private Part GetPartIn(Transform transform)
     {
-        Part go = transform.gameObject.GetComponent<Part>();
+        Part part = transform.gameObject.GetComponent<Part>();
 
-        if (go != null)
+        if (part != null)
         {
-            return go;
+            return part;
         }
         else if (transform.parent != null)
         {
-            go = GetPartIn(transform.parent);
-
-            return go;
+            return GetPartIn(transform.parent);
         }
         return null;
     }
@@ -1226,7 +1215,7 @@ public class Builder : MonoBehaviour
                 i++;
 
                 Debug.LogWarning("testing c: " + i);
-                rotationPartPlacementTester.SetOrientation(selectedPart.transform.rotation, selectedPart.GetOriginalAxis(), angle * (float)i);
+                rotationPartPlacementTester.SetOrientation(selectedPart.transform.rotation, selectedPart.GetOriginalAxis(), angle * i);
 
                 // The tester's overlap result is read only after frames have passed, so each
                 // orientation waits two frames and reopens the tester between them before
@@ -1251,9 +1240,9 @@ public class Builder : MonoBehaviour
 					selectedPart.ParentConnectedParts();
 				}
 
-				var rotate = selectedPart.GetOriginalAxis();
+				var axis = selectedPart.GetOriginalAxis();
 
-				selectedPart.transform.RotateAround(selectedPart.transform.position, rotate, angle * (float)i);
+				selectedPart.transform.RotateAround(selectedPart.transform.position, axis, angle * i);
 
 				if (selectedPart.type == Part.Type.Core)
 				{
