@@ -246,7 +246,7 @@ public class Robot : StateMachine<Robot.State>
 		}
 		else
 		{
-			this.averagePartLocalPosition /= (float)count;
+			this.averagePartLocalPosition /= count;
 		}
 	}
 	
@@ -460,7 +460,7 @@ public class Robot : StateMachine<Robot.State>
             }
             else
             {
-                newPart.canEdit = System.Convert.ToInt32(pieces[11]) == 0 ? false : true;
+                newPart.canEdit = System.Convert.ToInt32(pieces[11]) != 0;
             }
 
             partsLoaded++;
@@ -515,8 +515,7 @@ public class Robot : StateMachine<Robot.State>
         Collider[] colliders = Physics.OverlapSphere(point, radius, layerMask);
         if (colliders != null && colliders.Length > 0)
         {
-            Part part = null;
-            part = colliders[0].GetComponent<Part>();
+            Part part = colliders[0].GetComponent<Part>();
             if (part == null)
             {
                 part = colliders[0].transform.parent.GetComponent<Part>();
@@ -634,13 +633,12 @@ public class Robot : StateMachine<Robot.State>
     {
         yield return 0;
 
-        string username = "USER";
-        username = Application.dataPath;
-        username = username.Replace(":", string.Empty);
-        username = username.Replace("/", string.Empty);
-        username = username.Replace("\\", string.Empty);
+        string dataPath = Application.dataPath;
+        dataPath = dataPath.Replace(":", string.Empty);
+        dataPath = dataPath.Replace("/", string.Empty);
+        dataPath = dataPath.Replace("\\", string.Empty);
 
-        string robotName = "robot_export_" + username + "_" + Application.loadedLevelName + "_" + this.index + ".txt";
+        string robotName = "robot_export_" + dataPath + "_" + Application.loadedLevelName + "_" + this.index + ".txt";
         Debug.LogWarning("robotName: " + robotName);
         File.WriteAllText(robotName, s);
     }
@@ -890,8 +888,8 @@ public class Robot : StateMachine<Robot.State>
 	/// </summary>
 	public bool RobobaseFileMeetsPartRequirements(string name)
     {
-        // Indexed by (int)Part.Name, so every name value must be below 38.
-        int[] partsCount = new int[38];
+        // Indexed by (int)Part.Name, so every name value must be below Part.Name.Max.
+        int[] partsCount = new int[(int)Part.Name.Max];
 
         // Reads the same key that Save writes: "ROBOT:" + "robobase:" + name.
         name = "ROBOT:" + GetRobobaseFilename(name);
@@ -1379,7 +1377,7 @@ public class Robot : StateMachine<Robot.State>
                     {
                         rigidbody.AddForce(baseTransform.rigidbody.velocity);
                     }
-                    rigidbody.AddExplosionForce(explosionForce + Random.value * explosionForceRandom, transform.position, explosionRadius, 50f, ForceMode.Acceleration);
+                    rigidbody.AddExplosionForce(explosionForce + Random.value * explosionForceRandom, transform.position, explosionRadius, upwardsModifier, ForceMode.Acceleration);
                 }
             }
 			
