@@ -126,9 +126,7 @@ public class CameraControl : StateMachine<CameraControl.State>
 	
 	public void ToggleAudioListener(bool on)
 	{
-		AudioListener listener;
-		
-		listener = GetComponentInChildren<AudioListener>();
+		AudioListener listener = GetComponentInChildren<AudioListener>();
 		if(listener) {
 			listener.enabled = on;
 		}
@@ -187,7 +185,6 @@ public class CameraControl : StateMachine<CameraControl.State>
 		switch(state) {
 		
 		case State.BattleWait:
-			Vector3 focusPoint = Vector3.zero;
 			// This dereferences the robot for this index, so one must exist when entering
 			// BattleWait.
 			Robot robot = Global.GetRobotByIndex(index);
@@ -201,16 +198,16 @@ public class CameraControl : StateMachine<CameraControl.State>
 			iTween.Stop(yaw.gameObject);
 			iTween.Stop(pitch.gameObject);
 			
-			Vector3 focusPoint2 = Vector3.zero;
-			Robot robot2 = Global.GetRobotByIndex(index);
+			Vector3 focusPoint = Vector3.zero;
+			Robot previewRobot = Global.GetRobotByIndex(index);
 			Goal goal = (Goal) FindObjectOfType(typeof(Goal));
-			if(robot2 != null && goal == null) {
-				focusPoint2 = robot2.transform.position;
-			} else if(robot2 != null && goal != null) {
-				focusPoint2 = robot2.transform.position;
+			if(previewRobot != null && goal == null) {
+				focusPoint = previewRobot.transform.position;
+			} else if(previewRobot != null && goal != null) {
+				focusPoint = previewRobot.transform.position;
 			}
 			
-			transform.position = focusPoint2;
+			transform.position = focusPoint;
 			yaw.localEulerAngles = new Vector3(0.0f, 0.0f, 0.0f);
 			pitch.localEulerAngles = new Vector3(45.0f, 0.0f, 0.0f);
 			break;
@@ -225,12 +222,12 @@ public class CameraControl : StateMachine<CameraControl.State>
 			iTween.Stop(gameObject);
 			iTween.Stop(yaw.gameObject);
 			iTween.Stop(pitch.gameObject);
-			Robot robot3 = Global.GetRobotByIndex(index);
-			if(robot3 != null) {
+			Robot builderRobot = Global.GetRobotByIndex(index);
+			if(builderRobot != null) {
 				iTween.MoveTo(
 					gameObject,
 					iTween.Hash(
-						"position", robot3.transform.position,
+						"position", builderRobot.transform.position,
 						"time", 0.5f,
 						"easetype", "easeInOutSine"));
 			}
@@ -512,7 +509,6 @@ public class CameraControl : StateMachine<CameraControl.State>
 				lastMousePosition = Input.mousePosition;
 			}
 			
-			float xx = 0, yy = 0;
 			// While a part is held, the whole frame is skipped, including the robot follow and the
 			// obstruction raycast.
 			if(Global.builders[index].GetCurrentPartName() != Part.Name.None) {

@@ -38,8 +38,7 @@ public class VirtualStick : MonoBehaviour
 
     public Vector3 GetDir()
     {
-        Vector3 dir;
-        dir = cube.localPosition - bg.localPosition;
+        Vector3 dir = cube.localPosition - bg.localPosition;
         // An offset shorter than the dead zone gives no direction; a longer one is normalised.
         if (dir.magnitude < deadZone)
         {
@@ -121,15 +120,15 @@ public class VirtualStick : MonoBehaviour
                 }
                 else
                 {
-                    cube.position = GetWorldPosition(touch.position); ;
+                    cube.position = GetWorldPosition(touch.position);
 
-                    Vector3 temp = cube.localPosition - bg.localPosition;
+                    Vector3 offset = cube.localPosition - bg.localPosition;
 
                     switch (extentMode)
                     {
                         
                         case ExtentMode.Move:
-                            if (temp.magnitude > radius)
+                            if (offset.magnitude > radius)
                             {
                                 Vector3 dir = bg.localPosition - cube.localPosition;
                                 // Base is moved to exactly radius behind the knob, so the offset
@@ -139,10 +138,10 @@ public class VirtualStick : MonoBehaviour
                             }
                             break;
                         case ExtentMode.Clamp:
-                            if (temp.magnitude > radius)
+                            if (offset.magnitude > radius)
                             {
                                 // Knob is pulled back onto the circle of radius around the base.
-                                cube.localPosition = bg.localPosition + (temp.normalized * radius);
+                                cube.localPosition = bg.localPosition + (offset.normalized * radius);
                             }
                             break;
                     }
