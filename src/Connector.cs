@@ -210,12 +210,12 @@ public class Connector : MonoBehaviour {
 				Transform nextBase = nextBasePart.transform;
 				thisPart.transform.parent = nextBase;
 				// Put mass weight on base part if this part is heavy
-				Transform basePart2 = thisPart.GetNextBaseTransform();
-				if (basePart2 != null) {
+				Transform baseTransform = thisPart.GetNextBaseTransform();
+				if (baseTransform != null) {
 					Debug.LogWarning("has basePart...");
 					if (thisPart.addMassToBase != 0) {
-						basePart2.rigidbody.mass += thisPart.addMassToBase;
-						Debug.LogWarning("added mass to base: "+basePart2.gameObject.name+" mass is now: "+basePart2.rigidbody.mass);
+						baseTransform.rigidbody.mass += thisPart.addMassToBase;
+						Debug.LogWarning("added mass to base: "+baseTransform.gameObject.name+" mass is now: "+baseTransform.rigidbody.mass);
 					}
 				} else {
 					Debug.LogWarning("does not have basePart");

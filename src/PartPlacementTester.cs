@@ -33,7 +33,7 @@ public class PartPlacementTester : StateMachine<PartPlacementTester.State>
 	/// </summary>
 	public bool IsOverlapping()
 	{
-		return (state == State.Overlap || state == State.Overlap);
+		return (state == State.Overlap);
 	}
 
 	void OnTriggerEnter(Collider other)

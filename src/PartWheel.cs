@@ -80,21 +80,21 @@ public class PartWheel : MonoBehaviour
 
 			float v = Mathf.Abs(vertical);
 
-			if (!base.audio.isPlaying)
+			if (!audio.isPlaying)
 			{
-				base.audio.Play();
+				audio.Play();
 				// Starting at a random point in the clip keeps several wheels from sounding in
 				// phase.
-				base.audio.time = base.audio.clip.length * UnityEngine.Random.value;
+				audio.time = audio.clip.length * UnityEngine.Random.value;
 			}
 
-			base.audio.pitch = 0.75f;
+			audio.pitch = 0.75f;
 
 			// Volume follows input only, up to 0.125 at full input, eased toward it at a rate of 5
 			// per second.
 			float targetVolume = Mathf.Abs(v) * 0.125f;
 
-			base.audio.volume = Mathf.Lerp(base.audio.volume, targetVolume, Time.deltaTime * 5);
+			audio.volume = Mathf.Lerp(audio.volume, targetVolume, Time.deltaTime * 5);
 		}
 
 		// Dividing by mass makes the spin-up the same for light and heavy wheels.
