@@ -47,7 +47,7 @@ public class GUIManager : MonoBehaviour
 	public Transform boostBar;
 	
 	public GUISkin guiSkin;
-	private Rect windowRect = new Rect(Screen.width/2-120, Screen.height/2-50,400,200);
+	private Rect windowRect = new Rect(Screen.width/2-120, Screen.height/2-50,width,height);
 	private const int width = 400;
 	private const int height = 200;
 	

@@ -262,7 +262,7 @@ public class GameEventTracker : MonoBehaviour
 		tex.Apply();
 		
 		// Keeps the aspect ratio: at 1920x1080 with sendHeight 270, the width is 480.
-		int sendWidth = (int)(((float)Screen.width*(float)sendHeight)/((float)Screen.height));
+		int sendWidth = (int)((float)Screen.width*sendHeight/Screen.height);
 		
 		Texture2D sendTex =  new Texture2D (sendWidth, sendHeight, TextureFormat.RGB24, false);
 		
@@ -270,7 +270,7 @@ public class GameEventTracker : MonoBehaviour
 		{		
 			for(int x=0; x<sendWidth; x++)
 			{
-				sendTex.SetPixel(x,y, tex.GetPixelBilinear((float)x/(float)sendWidth, (float)y/(float)sendHeight));
+				sendTex.SetPixel(x,y, tex.GetPixelBilinear((float)x/sendWidth, (float)y/sendHeight));
 			}
 		}
 		

@@ -103,21 +103,21 @@ public class MenuLevelSelect : MonoBehaviour {
 	private int GetNumPages(){
 		if(showcaseLevels.Length>0 && useShowcaseLevels){
 			// Rounds up so a partial last page counts: 10 levels at 4 per page gives 3 pages.
-			return Mathf.CeilToInt((float)showcaseLevels.Length/(float)levelsPerPage);
+			return Mathf.CeilToInt((float)showcaseLevels.Length/levelsPerPage);
 		}
 		int numPages = 0;
 		switch(type){
 		case Type.Challenge:
-			numPages = Mathf.CeilToInt((float)Global.database.challengeDatas.Length/(float)levelsPerPage);
+			numPages = Mathf.CeilToInt((float)Global.database.challengeDatas.Length/levelsPerPage);
 			break;
 		case Type.Battle:
-			numPages = Mathf.CeilToInt((float)Global.database.battleDatas.Length/(float)levelsPerPage);
+			numPages = Mathf.CeilToInt((float)Global.database.battleDatas.Length/levelsPerPage);
 			break;
 		case Type.Sandbox:
-			numPages = Mathf.CeilToInt((float)Global.database.sandboxDatas.Length/(float)levelsPerPage);
+			numPages = Mathf.CeilToInt((float)Global.database.sandboxDatas.Length/levelsPerPage);
 			break;
 		case Type.Coop:
-			numPages = Mathf.CeilToInt((float)Global.database.coopDatas.Length/(float)levelsPerPage);
+			numPages = Mathf.CeilToInt((float)Global.database.coopDatas.Length/levelsPerPage);
 			break;
 		}
 		return numPages;

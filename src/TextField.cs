@@ -48,7 +48,7 @@ public class TextField : MonoBehaviour
 				{
 					// KeyCode values 97 to 122 are the lower-case letter keys, so i maps to 'a'
 					// plus i, or 'A' plus i with Shift.
-					if(Input.GetKeyDown((KeyCode) 97+i))
+					if(Input.GetKeyDown(KeyCode.A+i))
 					{
 						if(Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))
 						{

@@ -62,19 +62,19 @@ public class XInput
 		{
 			// Each joystick has a block of 20 button KeyCodes, starting at 350, 370, 390 and 410
 			// for indexes 0 to 3; other indexes give None.
-			return (KeyCode) 350+button;
+			return KeyCode.Joystick1Button0+button;
 		}
 		else if(index == 1)
 		{
-			return (KeyCode) 370+button;
+			return KeyCode.Joystick2Button0+button;
 		}
 		else if(index == 2)
 		{
-			return (KeyCode) 390+button;
+			return KeyCode.Joystick3Button0+button;
 		}
 		else if(index == 3)
 		{
-			return (KeyCode) 410+button;
+			return KeyCode.Joystick4Button0+button;
 		}
 		return KeyCode.None;
 	}
