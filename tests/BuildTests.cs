@@ -103,7 +103,7 @@ public abstract class BuildKit : GameTest
 public class BuildTests : BuildKit
 {
 	[Fact]
-	public void BuildJob_TheTrayShowsTheLevelsPartsAndADraggedPartIsPlaced()
+	public void TheTrayShowsTheLevelsPartsAndADraggedPartIsPlaced()
 	{
 		Challenge();
 		string screen = Screen();

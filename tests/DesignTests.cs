@@ -18,7 +18,7 @@ public class DesignTests : BuildKit
 	}
 
 	[Fact]
-	public void DesignJob_BackSavesTheDesignUnderItsLevelKeyAndEnteringAgainLoadsIt()
+	public void BackSavesTheDesignUnderItsLevelKeyAndEnteringAgainLoadsIt()
 	{
 		Challenge();
 		Place(0, Bot.GetCorePart(), 2);
@@ -59,7 +59,7 @@ public class DesignTests : BuildKit
 	}
 
 	[Fact]
-	public void RobobaseJob_SaveUnderATypedNameThenLoadItWithAnUndoStep()
+	public void SaveUnderATypedNameThenLoadItWithAnUndoStep()
 	{
 		Challenge();
 		Place(0, Bot.GetCorePart(), 2);

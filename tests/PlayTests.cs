@@ -10,7 +10,7 @@ public class PlayTests : BuildKit
 	}
 
 	[Fact]
-	public void PlayJob_TheCountdownShows321ThenTheRobotPlays()
+	public void TheCountdownShows321ThenTheRobotPlays()
 	{
 		Sandbox();
 		Part wheel = Place(1, Bot.GetCorePart(), 2);
